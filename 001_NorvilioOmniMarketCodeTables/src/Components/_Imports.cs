@@ -1,0 +1,27 @@
+// Global using directives
+
+global using System.Collections.Generic;
+global using System.Linq;
+global using System.Threading.Tasks;
+global using System.ComponentModel.DataAnnotations;
+global using Microsoft.AspNetCore.Components;
+global using Microsoft.AspNetCore.Components.Forms;
+global using Microsoft.AspNetCore.Components.Routing;
+global using Microsoft.AspNetCore.Components.Web;
+global using Microsoft.AspNetCore.Components.Virtualization;
+global using MudBlazor;
+global using Welrevel.Components.MudExtensions;
+
+namespace Norvilio.OmniMarket.CodeTables.Components
+{
+    /// <summary>
+    /// The global using directives above apply to every file in the project, not just this
+    /// namespace.
+    /// </summary>
+    public class _Imports
+    {
+        protected void Execute()
+        {
+        }
+    }
+}

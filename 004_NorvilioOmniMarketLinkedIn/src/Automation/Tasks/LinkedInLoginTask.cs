@@ -1,0 +1,32 @@
+using Norvilio.Automation;
+using Lantern;
+using Lantern.AsService;
+namespace Norvilio.OmniMarket.LinkedIn.Automation.Tasks;
+
+internal partial class LinkedInLoginTask(AutomaBrowser browser) : LinkedInAutomaBrowserTask(browser)
+{
+    public override string Name => "登录";
+    protected override async Task ExecuteAsync()
+    {
+        if (string.IsNullOrWhiteSpace(Account.UserName) || string.IsNullOrWhiteSpace(Account.Password)) throw new Exception("缺少Google账号密码");
+        if (await IsLoggedInAsync()) return;
+
+
+        await Simulator.EnsureUrlAsync("https://www.linkedin.com/login");
+        if (await TryAutoLoginAsync()) return;
+        await EnsureSelectorAndSimulateClickAsync(".alternate-signin__btn--google");
+        await LoginGoogleAccountAsync(Account.UserName, Account.Password);
+    }
+
+    private async Task<bool> TryAutoLoginAsync()
+    {
+        try
+        {
+            await Simulator.WaitForFrameSelectorAsync("#credential_picker_container iframe", "#continue-as", new WaitForSelectorOptions { Timeout = TimeSpan.FromSeconds(5), CancellationToken = Cancellation });
+        }
+        catch (OperationCanceledException) { throw; }
+        catch (TimeoutException) { return false; }
+        await Simulator.SimulateClickAsync("#continue-as");
+        return true;
+    }
+}

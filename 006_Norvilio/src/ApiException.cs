@@ -1,0 +1,40 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace Norvilio;
+
+public class ApiException : Exception
+{
+    public ApiException(int errorCode, int subCode, string? message = null,
+        Exception? innerException = null) : base(message, innerException)
+    {
+        ErrorCode = errorCode;
+        SubCode = subCode;
+    }
+
+    public ApiException(int errorCode, string? message = null, Exception? innerException = null)
+        : this(errorCode, 0, message, innerException)
+    {
+    }
+
+    public int ErrorCode { get; }
+    public int SubCode { get; }
+
+    public ApiError ToApiResult()
+        => new(ErrorCode, SubCode, Message);
+
+    [DoesNotReturn]
+    public static void ThrowSomethingWentWrong()
+        => throw new ApiException(500, "Something went wrong");
+
+    [DoesNotReturn]
+    public static void ThrowSomethingWentWrong(string error, Exception? innerException = null)
+        => throw new ApiException(500, error, innerException);
+
+    [DoesNotReturn]
+    public static void ThrowInvalidParameters(string parameterName)
+        => throw new ApiException(400, 1, parameterName);
+
+    [DoesNotReturn]
+    public static void ThrowInvalidRequest()
+        => throw new ApiException(1, "Invalid Request");
+}

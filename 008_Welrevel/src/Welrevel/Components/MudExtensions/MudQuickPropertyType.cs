@@ -1,0 +1,18 @@
+using System;
+
+namespace Welrevel.Components.MudExtensions;
+
+public enum MudQuickPropertyType
+{
+    Default,
+    Text,
+    TextMultiline,
+    CheckBox,
+    Ingeter,
+    Floating,
+    Date,
+    Time,
+    DateTime,
+    Guid,
+    Options,
+}

@@ -1,0 +1,7 @@
+namespace Welrevel.Components.MudExtensions;
+public enum TextAlign
+{
+    Left,
+    Center,
+    Right
+}

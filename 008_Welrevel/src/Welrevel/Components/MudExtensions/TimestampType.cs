@@ -1,0 +1,7 @@
+namespace Welrevel.Components.MudExtensions;
+
+public enum TimestampType
+{
+    Seconds,
+    Millseconds
+}

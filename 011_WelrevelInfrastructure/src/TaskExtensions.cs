@@ -1,0 +1,16 @@
+using System.Runtime.CompilerServices;
+
+namespace Welrevel.Infrastructure;
+
+public static class TaskExtensions
+{
+    public static ConfiguredTaskAwaitable<T?> IgnoreException<T>(this Task<T> task)
+    {
+        return task.ContinueWith(t => t.IsFaulted ? default : t.Result).ConfigureAwait(false);
+    }
+
+    public static ConfiguredTaskAwaitable IgnoreException(this Task task)
+    {
+        return task.ContinueWith(t => { }).ConfigureAwait(false);
+    }
+}

@@ -1,0 +1,6 @@
+namespace Norvilio.OmniMarket.AI;
+
+class AITokenLimit
+{
+	public const int ConversationTokenLimit = 16384;
+}
