@@ -332,7 +332,14 @@ public static class HttpClientExtensions
         if (response.IsSuccessStatusCode)
             return;
 
-        (await response.Content.ReadFromJsonAsync<ApiError>(cancellationToken).ConfigureAwait(false)).Throw();
+        try
+        {
+            (await response.Content.ReadFromJsonAsync<ApiError>(cancellationToken).ConfigureAwait(false)).Throw();
+        }
+        catch (JsonException)
+        {
+            ApiException.ThrowSomethingWentWrong();
+        }
     }
 
     public static async Task<T?> ReadFromApiResultAsync<T>(this HttpResponseMessage response,

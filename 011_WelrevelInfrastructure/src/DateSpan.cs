@@ -19,13 +19,13 @@ public readonly struct DateSpan : IEquatable<DateSpan>, IComparable<DateSpan>
         else if (months < 0) throw new ArgumentException("months can not less than 0", nameof(months));
         else if (days < 0) throw new ArgumentException("days can not less than 0", nameof(days));
 
-        if (days > 30)
+        if (days >= 30)
         {
             months += (days / 30);
             days %= 30;
         }
 
-        if (months > 12)
+        if (months >= 12)
         {
             years += months / 12;
             months %= 12;

@@ -140,15 +140,7 @@ public sealed class Locker<TKey> : IDisposable
     /// <returns>可释放的锁对象</returns>
     private Disposable CreateDisposable(TKey key, SemaphoreSlim semaphore)
     {
-        return new Disposable(x =>
-        {
-            semaphore.Release();
-            if (semaphore.CurrentCount == 1)
-            {
-                _lockers.TryRemove(x, out _);
-                semaphore.Dispose();
-            }
-        }, key);
+        return new Disposable(_ => semaphore.Release(), key);
     }
 
     /// <summary>

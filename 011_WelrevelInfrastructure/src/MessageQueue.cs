@@ -79,15 +79,17 @@ public sealed class MessageQueue<T>(Func<T, Task> handler) : IDisposable
     public void Wait()
     {
         _semaphore.Wait();
+        _semaphore.Release();
     }
 
     /// <summary>
     /// 异步等待消息处理完成
     /// </summary>
     /// <returns>异步操作任务</returns>
-    public Task WaitAsync()
+    public async Task WaitAsync()
     {
-        return _semaphore.WaitAsync();
+        await _semaphore.WaitAsync();
+        _semaphore.Release();
     }
 
     /// <summary>

@@ -6,7 +6,7 @@ public static class TaskExtensions
 {
     public static ConfiguredTaskAwaitable<T?> IgnoreException<T>(this Task<T> task)
     {
-        return task.ContinueWith(t => t.IsFaulted ? default : t.Result).ConfigureAwait(false);
+        return task.ContinueWith(t => t.IsCompletedSuccessfully ? t.Result : default).ConfigureAwait(false);
     }
 
     public static ConfiguredTaskAwaitable IgnoreException(this Task task)

@@ -179,6 +179,7 @@ namespace Welrevel.Components.MudExtensions
                         if (PageSize > 0)
                         {
                             total = await itemsQuery.CountAsync(token);
+                            if (PageIndex * PageSize >= total) PageIndex = Math.Max(0, (total.Value - 1) / PageSize);
                             itemsQuery = SortQueryable(itemsQuery).Skip(PageIndex * PageSize).Take(PageSize);
                         }
                         else
@@ -224,7 +225,8 @@ namespace Welrevel.Components.MudExtensions
                     {
                         TotalPageAfterFilter = (int)Math.Ceiling(TotalCountAfterFilter / (double)PageSize);
                         if (TotalPageAfterFilter == 0) TotalPageAfterFilter = 1;
-                        if (TotalPageAfterFilter < PageIndex) PageIndex = TotalPageAfterFilter - 1;
+                        if (TotalPageAfterFilter <= PageIndex) PageIndex = TotalPageAfterFilter - 1;
+                        result = result.Skip(PageIndex * PageSize).Take(PageSize).ToList();
                     }
                     return new GridData<T>
                     {

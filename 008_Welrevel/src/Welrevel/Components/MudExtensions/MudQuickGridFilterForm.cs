@@ -119,7 +119,7 @@ public class MudQuickGridFilterForm<T> : ComponentBase
                 }
                 else if(field.RawType == typeof(long) || field.RawType == typeof(long?))
                 {
-                    if(field.Timestamp.GetValueOrDefault() == TimestampType.Millseconds)
+                    if(field.Timestamp.GetValueOrDefault() is TimestampType.Milliseconds or TimestampType.Date)
                     {
                         RenderTextField(stack, "最小值", Filters.GetMinValue<long?>(field.Name)?.ToUnixTimeMillisecondsLocalDateTime(), v => Filters.SetMinValue<long?>(field.Name, v.HasValue ? ((DateTimeOffset)v).ToUnixTimeMilliseconds() : default(long?)), AddDateTimeParameters);
                         RenderTextField(stack, "最大值", Filters.GetMaxValue<long?>(field.Name)?.ToUnixTimeMillisecondsLocalDateTime(), v => Filters.SetMaxValue<long?>(field.Name, v.HasValue ? ((DateTimeOffset)v).ToUnixTimeMilliseconds() : default(long?)), AddDateTimeParameters);

@@ -37,9 +37,15 @@ public class MudQuickPropertyFilter<T>: ComponentBase,IMudQuickProperty<T> where
     [Parameter]
     public TimestampType?   Timestamp { get; set; }
 
+    [Parameter]
+    public TimestampType? TimestampType { get => Timestamp; set => Timestamp = value; }
+
 
     [Parameter]
     public int Md{get;set;} = 12;
+
+    [Parameter]
+    public int Xs { get => Md; set => Md = value; }
 
     public string? Name {get;private set;}
 

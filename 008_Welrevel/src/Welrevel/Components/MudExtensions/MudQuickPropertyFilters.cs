@@ -1,27 +1,9 @@
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
 using System.Reflection;
-using Welrevel.Extensions;
 using SourceGeneration.Reflection;
 
 namespace Welrevel.Components.MudExtensions;
-
-public interface IPropertyFilter
-{
-    string Name { get; set; }
-}
-
-public interface IPropertyValueFilter : IPropertyFilter
-{
-    object? Value { get; }
-}
-
-public interface IPropertyRangeFilter : IPropertyFilter
-{
-    object? MinValue { get; }
-
-    object? MaxValue { get; }
-}
 
 public abstract class PropertyFilter : IPropertyFilter
 {
@@ -44,6 +26,21 @@ public partial class PropertyValueFilter<T> : PropertyFilter, IPropertyValueFilt
         {
             Name = Name,
             Value = Value
+        };
+    }
+
+    public override string? ToDisplayString(string? title = null)
+    {
+        if (Value == null)
+        {
+            return null;
+        }
+
+        return Value switch
+        {
+            string stringValue => $"{title ?? Name} 包含 {stringValue}",
+            bool boolValue => $"{title ?? Name} 等于 {(boolValue ? "是" : "否")}",
+            _ => $"{title ?? Name} 等于 {Value}"
         };
     }
 }
@@ -449,7 +446,7 @@ public class MudQuickPropertyFilters : IEnumerable<PropertyFilter>
     {
         if (field?.Timestamp != null && raw is long dt)
         {
-            return field.Timestamp == TimestampType.Millseconds ? dt.ToUnixTimeMillisecondsLocalString() : dt.ToUnixTimeSecondsLocalString();
+            return field.Timestamp is TimestampType.Milliseconds or TimestampType.Date ? dt.ToUnixTimeMillisecondsLocalString() : dt.ToUnixTimeSecondsLocalString();
         }
         else
         {

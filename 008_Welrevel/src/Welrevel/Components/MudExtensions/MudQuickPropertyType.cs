@@ -15,4 +15,5 @@ public enum MudQuickPropertyType
     DateTime,
     Guid,
     Options,
+    Timestamp = DateTime,
 }

@@ -3,5 +3,6 @@ namespace Welrevel.Components.MudExtensions;
 public enum TimestampType
 {
     Seconds,
-    Millseconds
+    Milliseconds,
+    Date
 }
