@@ -98,16 +98,8 @@ namespace Norvilio.OmniMarket
         private static readonly Assembly[] Assemblies =
         [
             typeof(Components.AppLayout).Assembly,
-            typeof(TikTok.Components.TikTokLayout).Assembly,
-            typeof(Facebook.Components.FacebookLayout).Assembly,
-            typeof(Instagram.Components.InstagramLayout).Assembly,
-            typeof(WhatsApp.Components.WhatsAppLayout).Assembly,
-            typeof(X.Components.XLayout).Assembly,
-            typeof(Telegram.Components.TelegramLayout).Assembly,
-            typeof(YouTube.Components.YouTubeLayout).Assembly,
-            typeof(LinkedIn.Components.LinkedInLayout).Assembly,
-            typeof(Aggregation.Components.AggregationLayout).Assembly,
-            typeof(Browsers.Components.BrowserLayout).Assembly,
+            //typeof(LinkedIn.Components.LinkedInLayout).Assembly,
+            //typeof(Aggregation.Components.AggregationLayout).Assembly,
             typeof(AI.Components.AILayout).Assembly,
             typeof(CodeTables.Components.CodeTableLayout).Assembly,
         ];

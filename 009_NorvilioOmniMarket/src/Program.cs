@@ -7,18 +7,10 @@ using Norvilio.Cloud;
 using Norvilio.Cloud.Client;
 using Norvilio.OmniMarket;
 using Norvilio.OmniMarket.AI;
-using Norvilio.OmniMarket.Aggregation;
-using Norvilio.OmniMarket.Browsers;
-using Norvilio.OmniMarket.Facebook;
-using Norvilio.OmniMarket.Instagram;
-using Norvilio.OmniMarket.LinkedIn;
+//using Norvilio.OmniMarket.Aggregation;
+//using Norvilio.OmniMarket.LinkedIn;
 using Norvilio.OmniMarket.States;
-using Norvilio.OmniMarket.Telegram;
-using Norvilio.OmniMarket.TikTok;
-using Norvilio.OmniMarket.WhatsApp;
 using Norvilio.OmniMarket.Windows;
-using Norvilio.OmniMarket.X;
-using Norvilio.OmniMarket.YouTube;
 using Lantern;
 using Lantern.Blazor;
 using Microsoft.Extensions.DependencyInjection;
@@ -91,7 +83,8 @@ namespace Norvilio.OmniMarket
             // Event
             app.Services.AddLogging((builder) =>
             {
-                builder.AddEventLog().AddFilter((x) => (int)x >= (int)LogLevel.Error);
+                // EventLog 只在 Windows 上可用，其他系统上会让所有 ILogger 抛出异常
+                if (OperatingSystem.IsWindows()) builder.AddEventLog().AddFilter((x) => (int)x >= (int)LogLevel.Error);
             });
 
             //NorvilioCloud
@@ -105,36 +98,12 @@ namespace Norvilio.OmniMarket
 
             // Norvilio
             app.Services.AddNorvilio(config);
-            //Updater
-            app.Services.AddNorvilioUpdater(options =>
-            {
-                options.AppVersion = config.Version;
-                options.ServerAddress = config.ConnectServer + "/update";
-                options.EntryFilePath = Path.Combine(CurrentPath, "Norvilio.exe");
-                options.UpdateDataPath = Path.Combine(UserDataPath, "Update");
-            });
             //ProxyServer
             app.Services.AddNorvilioProxyServer(UserDataPath);
-            // Browser
-            app.Services.AddNorvilioBrowser(UserDataPath);
-            // TikTok
-            app.Services.AddNorvilioTikTok(UserDataPath);
-            // Facebook
-            app.Services.AddNorvilioFacebook(UserDataPath);
-            // Instagram
-            app.Services.AddNorvilioInstagram(UserDataPath);
-            // WhatsApp
-            app.Services.AddNorvilioWhatsApp(UserDataPath);
-            // X
-            app.Services.AddNorvilioX(UserDataPath);
-            // Telegram
-            app.Services.AddNorvilioTelegram(UserDataPath);
-            // YouTube
-            app.Services.AddNorvilioYouTube(UserDataPath);
             // LinkedIn
-            app.Services.AddNorvilioLinkedIn(UserDataPath);
+            //app.Services.AddNorvilioLinkedIn(UserDataPath);
             // Aggregation
-            app.Services.AddNorvilioAggregation(UserDataPath);
+            //app.Services.AddNorvilioAggregation(UserDataPath);
             // AI
             app.Services.AddNorvilioAI();
 

@@ -49,7 +49,7 @@ public class LanternBlazorWindow : BrowserWindow
 
             if (span.StartsWith("file://") && span.Length > 7)
             {
-                span = span[7..].TrimStart('/');
+                span = span[(span.Length > 9 && span[9] == ':' ? 8 : 7)..]; // file:///C:/x -> C:/x, file:///home/x -> /home/x
                 string path;
 
                 var queryIndex = span.IndexOf('?');

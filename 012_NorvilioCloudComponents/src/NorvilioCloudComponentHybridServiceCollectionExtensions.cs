@@ -14,7 +14,8 @@ public static class NorvilioCloudComponentHybridServiceCollectionExtensions
         services.TryAddSingleton<AuthStateServiceOptions>();
         services.AddSingleton<AuthState>();
         services.AddSingleton<AuthenticationStateProvider, HybridAuthenticationStateProvider>();
-        services.AddSingleton<AuthStateService, HybridAuthStateService>();
+        services.AddSingleton<HybridAuthStateService>();
+        services.AddSingleton<AuthStateService>(sp => sp.GetRequiredService<HybridAuthStateService>());
 
         return services;
     }

@@ -1,4 +1,4 @@
-// Global using directives
+// Global using directives (the decompiled .cs components need them; the _Imports class is generated from _Imports.razor)
 
 global using System.Collections.Generic;
 global using System.Linq;
@@ -8,20 +8,6 @@ global using Microsoft.AspNetCore.Components;
 global using Microsoft.AspNetCore.Components.Forms;
 global using Microsoft.AspNetCore.Components.Routing;
 global using Microsoft.AspNetCore.Components.Web;
-global using Microsoft.AspNetCore.Components.Virtualization;
+global using Microsoft.AspNetCore.Components.Web.Virtualization;
 global using MudBlazor;
 global using Welrevel.Components.MudExtensions;
-
-namespace Norvilio.OmniMarket.CodeTables.Components
-{
-    /// <summary>
-    /// The global using directives above apply to every file in the project, not just this
-    /// namespace.
-    /// </summary>
-    public class _Imports
-    {
-        protected void Execute()
-        {
-        }
-    }
-}

@@ -43,7 +43,7 @@ internal class ChatCompletionService : IDisposable
     }
 
     //使用服务插件进行翻译
-    public async void Translate(string text)
+    public async Task Translate(string text)
     {
         if (_cts != null) throw new Exception("请等待上一次请求完成");
 
@@ -112,7 +112,7 @@ internal class ChatCompletionService : IDisposable
     }
 
     //使用服务插件进行创作
-    public async void Create(string text)
+    public async Task Create(string text)
     {
         if (_cts != null)
             throw new Exception("请等待上一次请求完成");
@@ -183,7 +183,7 @@ internal class ChatCompletionService : IDisposable
     }
 
     //使用服务插件进行会话
-    public async void Chat(string message)
+    public async Task Chat(string message)
     {
         if (_cts != null) throw new Exception("请等待上一次请求完成");
 

@@ -1,0 +1,129 @@
+// Stand-in for Microsoft.Web.WebView2.Core's CoreWebView2Environment, CoreWebView2EnvironmentOptions,
+// CoreWebView2ControllerOptions and CoreWebView2Controller on machines without the WebView2 runtime:
+// one environment is one Debian Chromium process (/usr/bin/chromium) driven through PuppeteerSharp.
+// Headful (an app-mode window of its own) unless WEBVIEW2_HEADLESS=1; WEBVIEW2_ADDITIONAL_BROWSER_ARGUMENTS
+// is appended to the options' arguments (quote an argument holding spaces: --a="x y").
+using System.Drawing;
+using System.Text.RegularExpressions;
+using PuppeteerSharp;
+
+namespace Microsoft.Web.WebView2.Core;
+
+public class CoreWebView2EnvironmentOptions
+{
+    public CoreWebView2EnvironmentOptions(string? additionalBrowserArguments = null) => AdditionalBrowserArguments = additionalBrowserArguments;
+
+    public string? AdditionalBrowserArguments { get; set; }
+
+    public bool ExclusiveUserDataFolderAccess { get; set; }
+}
+
+public class CoreWebView2ControllerOptions
+{
+    public bool IsInPrivateModeEnabled { get; set; }
+}
+
+public class CoreWebView2Environment
+{
+    private static readonly string[] BaseArgs = ["--no-sandbox", "--disable-gpu", "--disable-background-networking", "--no-first-run", "--disable-component-update", "--disable-sync", "--app=data:text/html,"];
+    private readonly string? _executableFolder;
+    private readonly CoreWebView2EnvironmentOptions _options;
+    private IBrowser? _browser;
+    private int _controllers;
+
+    private CoreWebView2Environment(string? executableFolder, string userDataFolder, CoreWebView2EnvironmentOptions options)
+        => (_executableFolder, UserDataFolder, _options) = (executableFolder, userDataFolder, options);
+
+    public string UserDataFolder { get; }
+
+    public static Task<CoreWebView2Environment> CreateAsync(string? browserExecutableFolder = null, string? userDataFolder = null, CoreWebView2EnvironmentOptions? options = null)
+    {
+        // WebView2's default: "<exe name>.WebView2" beside the exe
+        userDataFolder ??= Path.Combine(AppContext.BaseDirectory, Path.GetFileName(Environment.ProcessPath ?? "app") + ".WebView2");
+        return Task.FromResult(new CoreWebView2Environment(browserExecutableFolder, Path.GetFullPath(userDataFolder), options ?? new()));
+    }
+
+    public CoreWebView2ControllerOptions CreateCoreWebView2ControllerOptions() => new();
+
+    public async Task<CoreWebView2Controller> CreateCoreWebView2ControllerAsync(IntPtr parentWindow, CoreWebView2ControllerOptions options)
+    {
+        var sync = SynchronizationContext.Current;
+        IPage page;
+        if (_browser == null)
+        {
+            var args = Split(_options.AdditionalBrowserArguments).Concat(Split(Environment.GetEnvironmentVariable("WEBVIEW2_ADDITIONAL_BROWSER_ARGUMENTS"))).ToList();
+            if (options.IsInPrivateModeEnabled) args.Add("--incognito");
+            var headless = Environment.GetEnvironmentVariable("WEBVIEW2_HEADLESS") is "1" or "true";
+            Directory.CreateDirectory(UserDataFolder);
+            _browser = await Puppeteer.LaunchAsync(new LaunchOptions
+            {
+                ExecutablePath = _executableFolder == null ? "/usr/bin/chromium" : Path.Combine(_executableFolder, "chromium"),
+                Headless = headless,
+                IgnoreDefaultArgs = true,
+                Args = [.. BaseArgs, .. headless ? ["--headless=new"] : Array.Empty<string>(), $"--user-data-dir=\"{UserDataFolder}\"", .. args],
+                DefaultViewport = null,
+            }).ConfigureAwait(false);
+            var process = _browser.Process;
+            AppDomain.CurrentDomain.ProcessExit += (_, _) => { try { process?.Kill(true); } catch { } };
+            page = (await _browser.PagesAsync().ConfigureAwait(false))[0];
+        }
+        else
+        {
+            page = await _browser.NewPageAsync().ConfigureAwait(false);
+        }
+        var session = (CDPSession)await page.Target.CreateCDPSessionAsync().ConfigureAwait(false);
+        var webView = new CoreWebView2(this, page, session, sync);
+        await webView.InitializeAsync().ConfigureAwait(false);
+        _controllers++;
+        return new CoreWebView2Controller(this, webView);
+    }
+
+    public CoreWebView2WebResourceResponse CreateWebResourceResponse(Stream? Content, int StatusCode, string ReasonPhrase, string Headers)
+        => new(Content, StatusCode, ReasonPhrase, Headers);
+
+    internal void Close(IPage page)
+    {
+        if (--_controllers > 0)
+        {
+            _ = page.CloseAsync();
+            return;
+        }
+        var process = _browser!.Process;
+        try { Task.Run(_browser.CloseAsync).Wait(TimeSpan.FromSeconds(5)); } catch (AggregateException) { }
+        try { if (process is { HasExited: false }) process.Kill(true); } catch (InvalidOperationException) { }
+    }
+
+    // an argument holding spaces stays quoted: Chromium's command line is built from the joined string
+    private static IEnumerable<string> Split(string? arguments)
+        => arguments == null ? [] : Regex.Matches(arguments, "(?:[^\\s\"]+|\"[^\"]*\")+").Select(m => m.Value);
+}
+
+public class CoreWebView2Controller
+{
+    private readonly CoreWebView2Environment _environment;
+    private Rectangle _bounds;
+
+    internal CoreWebView2Controller(CoreWebView2Environment environment, CoreWebView2 webView) => (_environment, CoreWebView2) = (environment, webView);
+
+    public CoreWebView2 CoreWebView2 { get; }
+
+    // the stand-in's page lives in a Chromium window of its own: the bounds size that window
+    public Rectangle Bounds
+    {
+        get => _bounds;
+        set
+        {
+            _bounds = value;
+            if (value.Width > 0 && value.Height > 0)
+            {
+                CoreWebView2.SetWindowSize(value.Width, value.Height);
+            }
+        }
+    }
+
+    public void Close()
+    {
+        CoreWebView2.Closing = true;
+        _environment.Close(CoreWebView2.Page);
+    }
+}
