@@ -38,17 +38,6 @@ public class BrowserSimulatorOptions
     public BrowserSimulatorOptions Clone() => (BrowserSimulatorOptions)MemberwiseClone();
 }
 
-/// <summary>
-/// 页面打开新窗口时的处理方式。
-/// </summary>
-public enum NewWindowHandling
-{
-    /// <summary>在当前窗口打开</summary>
-    ReuseWindow,
-    /// <summary>阻止打开</summary>
-    Deny,
-}
-
 public enum WaitUntilState
 {
     Load,
