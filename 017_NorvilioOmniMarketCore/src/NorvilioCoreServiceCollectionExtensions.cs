@@ -1,9 +1,11 @@
 using Lantern;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
 using MudBlazor.Services;
 using Norvilio.Automation;
 using Norvilio.Cloud.Components;
 using Norvilio.Cloud.Components.Authorization;
+using Norvilio.OmniMarket.Services;
 using Norvilio.OmniMarket.States;
 
 namespace Norvilio.OmniMarket;
@@ -18,6 +20,7 @@ public static class NorvilioCoreServiceCollectionExtensions
         services.AddMudServices();
         services.AddActionDispatcher();
         services.AddSingleton(config);
+        AutomaAccount.DataFolder = config.UserDataFolder!;
         services.AddNorvilioHybridFileSystemLocalStorage(config.UserDataFolder!);
         services.AddNorvilioHybridAuthorization();
         services.AddSingleton(sp => sp.GetRequiredService<ILocalStorage>().GetAsync<AppState>("app").AsTask().Result ?? new AppState());
@@ -44,6 +47,24 @@ public static class NorvilioCoreServiceCollectionExtensions
         if (!string.IsNullOrEmpty(auth.AccessToken))
         {
             await services.GetRequiredService<HybridAuthStateService>().SignInAsync(auth);
+        }
+    }
+
+    /// <summary>
+    /// 启动模块注册的服务（<see cref="INorvilioService"/>），在应用启动时调用。
+    /// </summary>
+    public static async Task StartNorvilioServicesAsync(this IServiceProvider services)
+    {
+        foreach (var service in services.GetServices<INorvilioService>())
+        {
+            try
+            {
+                await service.StartAsync(CancellationToken.None);
+            }
+            catch (Exception ex)
+            {
+                services.GetRequiredService<ILoggerFactory>().CreateLogger(service.GetType()).LogError(ex, "服务启动失败");
+            }
         }
     }
 
