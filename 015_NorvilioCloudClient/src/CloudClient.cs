@@ -135,6 +135,18 @@ public class CloudClient
         await response.EnsureApiSuccessAsync();
     }
 
+    /// <summary>
+    /// 下载一个随机头像到临时目录，返回文件路径。
+    /// </summary>
+    public async Task<string> DownloadRandomAvatarAsync(CancellationToken cancellationToken)
+    {
+        using var response = await _http.GetAsync("avatars/random", cancellationToken);
+        await response.EnsureApiSuccessAsync();
+        var path = Path.Combine(Path.GetTempPath(), $"avatar-{Guid.NewGuid():N}.png");
+        await File.WriteAllBytesAsync(path, await response.Content.ReadAsByteArrayAsync(cancellationToken), cancellationToken);
+        return path;
+    }
+
     public IAsyncEnumerable<AIChatStreamingUpdate> ChatStreaming(List<AIChatMessage> messages, bool reasoning, CancellationToken cancellationToken = default)
         => Connection.StreamAsync<AIChatStreamingUpdate>("Chat", messages, reasoning, cancellationToken);
 

@@ -93,6 +93,7 @@ public static class CloudServerApp
             store.SetPassword(UserId(user), request.Password);
             return Results.NoContent();
         });
+        api.MapGet("/avatars/random", () => Results.File(RandomAvatar.Create(), "image/png"));
         api.MapHub<ConnectHub>("/connect");
         return app;
     }

@@ -21,6 +21,16 @@ internal class LinkedInStateService : AutomaStateService<LinkedInAccount>
     private readonly LinkedInDbContext db;
     private readonly LinkedInState linkedInState;
     private readonly ILocalStorage storage;
+
+    public LinkedInStateService(IServiceProvider services, LinkedInAutomaBrowserService browserService, LinkedInAutomaTaskManager taskService,
+        LinkedInDbContext db, LinkedInState linkedInState, ILocalStorage storage) : base(services)
+    {
+        this.browserService = browserService;
+        this.taskService = taskService;
+        this.db = db;
+        this.linkedInState = linkedInState;
+        this.storage = storage;
+    }
     /// <summary>
     /// Only LinkedIn browser tasks and the Google people search task are routed to this service.
     /// </summary>

@@ -139,7 +139,8 @@ public class SearchGooglePeopleDataGrid : StateComponentBase
         // TaskManager. Progress shows up only through the data view.
         TaskManager.Execute(new LinkedInSearchGooglePeopleTask
         {
-            Options = options
+            Options = options,
+            IntervalSeconds = options.IntervalSeconds
         });
     }
 }
