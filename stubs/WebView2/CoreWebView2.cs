@@ -1,7 +1,9 @@
 // Stand-in for Microsoft.Web.WebView2.Core's CoreWebView2 and CoreWebView2Settings: one Chromium page driven
 // over the DevTools protocol. Fetch interception raises WebResourceRequested, an injected window.chrome.webview
-// (postMessage / addEventListener('message')) carries web messages through a Runtime binding, and events are
-// raised on the SynchronizationContext that created the WebView, as WebView2 raises them on its UI thread.
+// (postMessage / addEventListener('message')) carries web messages through a Runtime binding, DevTools events of
+// the page's session reach GetDevToolsProtocolEventReceiver(name), a window the page opens raises
+// NewWindowRequested (and is closed again when handled), and events are raised on the SynchronizationContext
+// that created the WebView, as WebView2 raises them on its UI thread.
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using PuppeteerSharp;
@@ -28,6 +30,7 @@ public class CoreWebView2
     private readonly CDPSession _session;
     private readonly SynchronizationContext? _sync;
     private readonly List<string> _filters = [];
+    private readonly Dictionary<string, CoreWebView2DevToolsProtocolEventReceiver> _receivers = [];
     private Task _commands = Task.CompletedTask;
 
     internal CoreWebView2(CoreWebView2Environment environment, IPage page, CDPSession session, SynchronizationContext? sync)
@@ -52,6 +55,8 @@ public class CoreWebView2
 
     public event EventHandler<CoreWebView2ProcessFailedEventArgs>? ProcessFailed;
 
+    public event EventHandler<CoreWebView2NewWindowRequestedEventArgs>? NewWindowRequested;
+
     internal async Task InitializeAsync()
     {
         _session.MessageReceived += OnMessage;
@@ -59,6 +64,7 @@ public class CoreWebView2
         {
             if (!Closing) Raise(() => ProcessFailed?.Invoke(this, new()));
         };
+        Page.Browser.TargetCreated += OnTargetCreated;
         await _session.SendAsync("Page.enable").ConfigureAwait(false);
         await _session.SendAsync("Runtime.enable").ConfigureAwait(false);
         await _session.SendAsync("Runtime.addBinding", new { name = Binding }).ConfigureAwait(false);
@@ -103,6 +109,15 @@ public class CoreWebView2
         return result?.GetRawText() ?? "{}";
     }
 
+    public CoreWebView2DevToolsProtocolEventReceiver GetDevToolsProtocolEventReceiver(string eventName)
+    {
+        lock (_receivers)
+        {
+            if (!_receivers.TryGetValue(eventName, out var receiver)) _receivers[eventName] = receiver = new(this);
+            return receiver;
+        }
+    }
+
     internal void SetWindowSize(int width, int height) => Chain(async () =>
     {
         var window = await _session.SendAsync("Browser.getWindowForTarget").ConfigureAwait(false);
@@ -131,9 +146,28 @@ public class CoreWebView2
         else _sync.Post(_ => action(), null);
     }
 
+    private void OnTargetCreated(object? sender, TargetChangedArgs e)
+    {
+        if (e.Target.Opener != Page.Target) return;
+        Raise(() =>
+        {
+            var args = new CoreWebView2NewWindowRequestedEventArgs(e.Target.Url);
+            NewWindowRequested?.Invoke(this, args);
+            // handled: WebView2 opens no window then
+            if (args.Handled) e.Target.PageAsync().ContinueWith(t => t.Result?.CloseAsync(), TaskContinuationOptions.OnlyOnRanToCompletion);
+        });
+    }
+
     private void OnMessage(object? sender, MessageEventArgs e)
     {
         var data = e.MessageData;
+        CoreWebView2DevToolsProtocolEventReceiver? receiver;
+        lock (_receivers) _receivers.TryGetValue(e.MessageID, out receiver);
+        if (receiver != null)
+        {
+            var json = data.ValueKind == JsonValueKind.Undefined ? "{}" : data.GetRawText();
+            Raise(() => receiver.Raise(json));
+        }
         if (e.MessageID == "Fetch.requestPaused")
         {
             var id = data.GetProperty("requestId").GetString()!;

@@ -1,5 +1,6 @@
-// Stand-in for Microsoft.Web.WebView2.Core's web resource request/response, web message and process-failed
-// event arguments, as the Chromium-backed CoreWebView2 stand-in raises them.
+// Stand-in for Microsoft.Web.WebView2.Core's web resource request/response, web message, process-failed,
+// new-window and DevTools-event arguments and the DevTools event receiver, as the Chromium-backed CoreWebView2
+// stand-in raises them.
 using System.Text.Json;
 
 namespace Microsoft.Web.WebView2.Core;
@@ -59,3 +60,31 @@ public class CoreWebView2WebMessageReceivedEventArgs : EventArgs
 
 // raised when the browser process has exited
 public class CoreWebView2ProcessFailedEventArgs : EventArgs;
+
+public class CoreWebView2NewWindowRequestedEventArgs : EventArgs
+{
+    internal CoreWebView2NewWindowRequestedEventArgs(string uri) => Uri = uri;
+
+    public string Uri { get; }
+
+    public bool Handled { get; set; }
+}
+
+public class CoreWebView2DevToolsProtocolEventReceivedEventArgs : EventArgs
+{
+    internal CoreWebView2DevToolsProtocolEventReceivedEventArgs(string parameterObjectAsJson) => ParameterObjectAsJson = parameterObjectAsJson;
+
+    public string ParameterObjectAsJson { get; }
+}
+
+// one DevTools event of the page's session, raised while the event's domain is enabled
+public class CoreWebView2DevToolsProtocolEventReceiver
+{
+    private readonly CoreWebView2 _webView;
+
+    internal CoreWebView2DevToolsProtocolEventReceiver(CoreWebView2 webView) => _webView = webView;
+
+    public event EventHandler<CoreWebView2DevToolsProtocolEventReceivedEventArgs>? DevToolsProtocolEventReceived;
+
+    internal void Raise(string parameterObjectAsJson) => DevToolsProtocolEventReceived?.Invoke(_webView, new(parameterObjectAsJson));
+}

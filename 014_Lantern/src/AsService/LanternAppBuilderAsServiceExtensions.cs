@@ -1,7 +1,15 @@
+using Lantern.AsService;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
+
 namespace Lantern;
 
 public static class LanternAppBuilderAsServiceExtensions
 {
-    // Lantern.AsService 的浏览器模拟器随自动化部分一起注册到这里
-    public static LanternAppBuilder UseAsService(this LanternAppBuilder builder) => builder;
+    /// <summary>注册默认的 <see cref="IBrowserSimulatorManager"/>（浏览器模拟器窗口）</summary>
+    public static LanternAppBuilder UseAsService(this LanternAppBuilder builder)
+    {
+        builder.Services.TryAddSingleton<IBrowserSimulatorManager, BrowserSimulatorManager>();
+        return builder;
+    }
 }
