@@ -1,6 +1,7 @@
 // Stand-in for Microsoft.Web.WebView2.Core's CoreWebView2Environment, CoreWebView2EnvironmentOptions,
 // CoreWebView2ControllerOptions and CoreWebView2Controller on machines without the WebView2 runtime:
 // one environment is one Debian Chromium process (/usr/bin/chromium) driven through PuppeteerSharp.
+// Popups are not blocked (WebView2 raises NewWindowRequested for every window the page opens).
 // Headful (an app-mode window of its own) unless WEBVIEW2_HEADLESS=1; WEBVIEW2_ADDITIONAL_BROWSER_ARGUMENTS
 // is appended to the options' arguments (quote an argument holding spaces: --a="x y").
 using System.Drawing;
@@ -25,7 +26,7 @@ public class CoreWebView2ControllerOptions
 
 public class CoreWebView2Environment
 {
-    private static readonly string[] BaseArgs = ["--no-sandbox", "--disable-gpu", "--disable-background-networking", "--no-first-run", "--disable-component-update", "--disable-sync", "--app=data:text/html,"];
+    private static readonly string[] BaseArgs = ["--no-sandbox", "--disable-popup-blocking", "--disable-gpu", "--disable-background-networking", "--no-first-run", "--disable-component-update", "--disable-sync", "--app=data:text/html,"];
     private readonly string? _executableFolder;
     private readonly CoreWebView2EnvironmentOptions _options;
     private IBrowser? _browser;
