@@ -8,8 +8,12 @@ namespace Sites;
 
 public static class SitesApp
 {
-    public static readonly string[] AppHosts = ["www.tiktok.com", "www.facebook.com", "www.instagram.com", "web.whatsapp.com", "web.telegram.org", "x.com"];
-    private static readonly string[] Hosts = ["www.linkedin.com", "accounts.google.com", "www.google.com", "consent.google.com", .. AppHosts];
+    private static readonly Dictionary<string, string> AppHosts = new()
+    {
+        ["www.tiktok.com"] = "TikTok", ["www.facebook.com"] = "Facebook", ["www.instagram.com"] = "Instagram",
+        ["web.whatsapp.com"] = "WhatsApp", ["web.telegram.org"] = "Telegram", ["x.com"] = "X",
+    };
+    private static readonly string[] Hosts = ["www.linkedin.com", "accounts.google.com", "www.google.com", "consent.google.com", .. AppHosts.Keys];
 
     /// <summary>
     /// Builds the server. Settings: --urls (default https://127.0.0.1:8443), --DataFolder (default ./data under the content root).
@@ -37,10 +41,9 @@ public static class SitesApp
         GoogleSite.Map(app, store);
         app.MapGet("/{**path}", (HttpContext context) =>
         {
-            var name = context.Request.Host.Host.Split('.')[^2];
-            name = name == "x" ? "X" : char.ToUpperInvariant(name[0]) + name[1..];
+            var name = AppHosts[context.Request.Host.Host];
             return Html($"<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>{name}</title></head><body><h1>{name}</h1><p>{name} stand-in</p></body></html>");
-        }).RequireHost(AppHosts);
+        }).RequireHost([.. AppHosts.Keys]);
         return app;
     }
 
