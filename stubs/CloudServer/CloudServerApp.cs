@@ -93,7 +93,8 @@ public static class CloudServerApp
             store.SetPassword(UserId(user), request.Password);
             return Results.NoContent();
         });
-        api.MapGet("/avatars/random", () => Results.File(RandomAvatar.Create(), "image/png"));
+        // 随机头像：以新的随机名生成的图案
+        api.MapGet("/avatars/random", () => Results.File(Sites.Png.Pattern(Guid.NewGuid().ToString(), 200, 200), "image/png"));
         api.MapHub<ConnectHub>("/connect");
         return app;
     }

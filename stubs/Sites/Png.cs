@@ -1,5 +1,5 @@
-// Stands in for the photos, logos and covers of the stand-in sites: a tiny PNG writer drawing a symmetric block
-// pattern whose colours and shape come from a hash of the name.
+// Stands in for the images of the stand-in servers (the sites' photos, logos and covers, the cloud's random avatar):
+// a tiny PNG writer drawing a symmetric block pattern whose colours and shape come from a hash of the name.
 using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Text;
