@@ -16,7 +16,7 @@ public class GeoRegionTests
 
         Assert.Equal("China Beijing", names[0]);
         Assert.Contains("China Shanghai", names);
-        Assert.Contains("China Kashgar", names);
+        Assert.Contains("China Guangzhou", names);
         Assert.All(names, x => Assert.StartsWith("China ", x));
     }
 }
