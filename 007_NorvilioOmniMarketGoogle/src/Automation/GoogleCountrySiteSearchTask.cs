@@ -1,5 +1,4 @@
 using Norvilio.Automation;
-using Norvilio.OmniMarket.Google.Messages;
 using Norvilio.OmniMarket.Stores;
 using Microsoft.Extensions.DependencyInjection;
 
