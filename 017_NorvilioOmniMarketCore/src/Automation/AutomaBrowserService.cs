@@ -40,6 +40,9 @@ public abstract class AutomaBrowserService<TAccount> : IAutomaBrowserHost where 
     public AutomaBrowser FindBrowser(string accountId)
         => _browsers.TryGetValue(accountId, out var browser) ? browser : throw new KeyNotFoundException($"账号 {accountId} 的浏览器不存在");
 
+    public bool TryFindBrowser(string accountId, [System.Diagnostics.CodeAnalysis.NotNullWhen(true)] out AutomaBrowser? browser)
+        => _browsers.TryGetValue(accountId, out browser);
+
     public void AddBrowser(IEnumerable<TAccount> accounts)
     {
         foreach (var account in accounts)

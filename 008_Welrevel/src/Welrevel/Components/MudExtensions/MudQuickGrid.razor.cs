@@ -6,8 +6,8 @@ using System.Linq.Expressions;
 
 namespace Welrevel.Components.MudExtensions
 {
-    [CascadingTypeParameter(nameof(T))]
-    public partial class MudQuickGrid<T> : IDisposable where T : class
+    [CascadingTypeParameter(nameof(TData))]
+    public partial class MudQuickGrid<TData> : IDisposable where TData : class
     {
         [Inject] private IDialogService DialogService { get; set; } = default!;
         [Parameter] public int Elevation { get; set; }
@@ -25,22 +25,22 @@ namespace Welrevel.Components.MudExtensions
 
         [Parameter] public bool MultiSelection { get; set; }
 
-        [Parameter] public IEnumerable<T> Items { get; set; } = Array.Empty<T>();
+        [Parameter] public IEnumerable<TData> Items { get; set; } = Array.Empty<TData>();
         [Parameter] public int PageSize { get; set; } = 20;
         [Parameter] public RenderFragment? Columns { get; set; }
         [Parameter] public RenderFragment? Filters { get; set; }
         [Parameter] public RenderFragment? ToolBar { get; set; }
         [Parameter] public RenderFragment? RightToolBar { get; set; }
 
-        [Parameter] public HashSet<T>? SelectedItems { get; set; }
-        [Parameter] public EventCallback<HashSet<T>?> SelectedItemsChanged { get; set; }
+        [Parameter] public HashSet<TData>? SelectedItems { get; set; }
+        [Parameter] public EventCallback<HashSet<TData>?> SelectedItemsChanged { get; set; }
 
-        public IEnumerable<T> CurrentItems => GridRef.ServerItems;
+        public IEnumerable<TData> CurrentItems => GridRef.ServerItems;
         public int PageIndex { get; set; } = 0;
 
         public Task ReloadAsync() => GridRef.ReloadServerData();
 
-        MudDataGrid<T> GridRef = default!;
+        MudDataGrid<TData> GridRef = default!;
 
         MudQuickPropertyFilters FormFilters = default!;
 
@@ -52,9 +52,9 @@ namespace Welrevel.Components.MudExtensions
         int TotalCountAfterFilter;
 
         public MudQuickPropertyFilters FilterOptions { get; private set; } = new MudQuickPropertyFilters();
-        internal List<IMudQuickProperty<T>> FilterFields { get; } = new List<IMudQuickProperty<T>>();
+        internal List<IMudQuickProperty<TData>> FilterFields { get; } = new List<IMudQuickProperty<TData>>();
 
-        SortDefinition<T>? Sort;
+        SortDefinition<TData>? Sort;
         bool Descending;
         string? SortDesc;
 
@@ -66,15 +66,15 @@ namespace Welrevel.Components.MudExtensions
             OpenFilter = !OpenFilter;
         }
 
-        public GridQueryOptions<T> CurrentQuery => new GridQueryOptions<T>()
+        public GridQueryOptions<TData> CurrentQuery => new GridQueryOptions<TData>()
         {
             Descending = Descending,
-            FilterExpression = FilterOptions.GetExpression<T>(),
+            FilterExpression = FilterOptions.GetExpression<TData>(),
             SortExpression = Sort is null ? null : GetPropertyExpression(Sort.SortBy),
             SortFunc = Sort?.SortFunc
         };
 
-        private void OnSelectedItemsChanged(HashSet<T> items)
+        private void OnSelectedItemsChanged(HashSet<TData> items)
         {
             if (Selectable)
             {
@@ -86,12 +86,12 @@ namespace Welrevel.Components.MudExtensions
         private async Task ShowFilterDialog()
         {
             FormFilters = FilterOptions.Clone();
-            var parameters = new DialogParameters<MudQuickGridFilterDialog<T>>
+            var parameters = new DialogParameters<MudQuickGridFilterDialog<TData>>
             {
                 { x => x.Properties, FilterFields },
                 { x => x.Filters, FormFilters }
             };
-            var dialog = await DialogService.ShowAsync<MudQuickGridFilterDialog<T>>("筛选", parameters);
+            var dialog = await DialogService.ShowAsync<MudQuickGridFilterDialog<TData>>("筛选", parameters);
             var result = await dialog.Result;
             if (result?.Data is not null)
             {
@@ -107,7 +107,7 @@ namespace Welrevel.Components.MudExtensions
             }
         }
 
-        internal Column<T>? GetColumn(string property)
+        internal Column<TData>? GetColumn(string property)
         {
             if (property is null) return null;
             return GridRef.RenderedColumns.FirstOrDefault(x => x.PropertyName == property);
@@ -120,19 +120,19 @@ namespace Welrevel.Components.MudExtensions
             return column?.Title;
         }
 
-        private async Task<GridData<T>> ServerDataReloadAsync(GridState<T> state)
+        private async Task<GridData<TData>> ServerDataReloadAsync(GridState<TData> state)
         {
             OpenFilter = false;
             if (Items is null)
             {
-                return new GridData<T>
+                return new GridData<TData>
                 {
-                    Items = Array.Empty<T>(),
+                    Items = Array.Empty<TData>(),
                     TotalItems = 0
                 };
             }
 
-            if (Items is IQueryable<T>)
+            if (Items is IQueryable<TData>)
             {
                 if (_cts is not null)
                 {
@@ -147,7 +147,7 @@ namespace Welrevel.Components.MudExtensions
             {
                 if (FilterOptions.Count > 0)
                 {
-                    if (Items is IQueryable<T> source)
+                    if (Items is IQueryable<TData> source)
                         this.TotalCount = await source.CountAsync(token);
                     else
                         this.TotalCount = Items.Count();
@@ -171,7 +171,7 @@ namespace Welrevel.Components.MudExtensions
                 this.Descending = sort?.Descending ?? false;
 
 
-                if (items is IQueryable<T> itemsQuery)
+                if (items is IQueryable<TData> itemsQuery)
                 {
                     try
                     {
@@ -198,7 +198,7 @@ namespace Welrevel.Components.MudExtensions
                             if (TotalPageAfterFilter == 0) TotalPageAfterFilter = 1;
                             if (TotalPageAfterFilter < PageIndex) PageIndex = TotalPageAfterFilter - 1;
                         }
-                        return new GridData<T>
+                        return new GridData<TData>
                         {
                             Items = result,
                             TotalItems = TotalCountAfterFilter
@@ -206,9 +206,9 @@ namespace Welrevel.Components.MudExtensions
                     }
                     catch (Exception ex) when (ex is OperationCanceledException || ex is InvalidOperationException)
                     {
-                        return new GridData<T>
+                        return new GridData<TData>
                         {
-                            Items = Array.Empty<T>(),
+                            Items = Array.Empty<TData>(),
                             TotalItems = 0
                         };
                     }
@@ -228,7 +228,7 @@ namespace Welrevel.Components.MudExtensions
                         if (TotalPageAfterFilter <= PageIndex) PageIndex = TotalPageAfterFilter - 1;
                         result = result.Skip(PageIndex * PageSize).Take(PageSize).ToList();
                     }
-                    return new GridData<T>
+                    return new GridData<TData>
                     {
                         Items = result,
                         TotalItems = TotalCountAfterFilter
@@ -276,7 +276,7 @@ namespace Welrevel.Components.MudExtensions
             return GridRef.ReloadServerData();
         }
 
-        private IQueryable<T> SortQueryable(IQueryable<T> queryable)
+        private IQueryable<TData> SortQueryable(IQueryable<TData> queryable)
         {
             if (Sort is null) return queryable;
             if (this.Descending)
@@ -290,25 +290,25 @@ namespace Welrevel.Components.MudExtensions
             return queryable;
         }
 
-        private IEnumerable<T> SortEnumerable(IEnumerable<T> items)
+        private IEnumerable<TData> SortEnumerable(IEnumerable<TData> items)
         {
             if (this.Sort?.SortFunc is null) return items;
             if (this.Descending)
             {
-                return items.OrderByDescending(this.Sort.SortFunc).Cast<T>();
+                return items.OrderByDescending(this.Sort.SortFunc).Cast<TData>();
             }
             else
             {
-                return items.OrderBy(this.Sort.SortFunc).Cast<T>();
+                return items.OrderBy(this.Sort.SortFunc).Cast<TData>();
             }
         }
 
         private readonly SemaphoreSlim _semaphore = new SemaphoreSlim(1, 1);
 
-        private static Expression<Func<T, object>> GetPropertyExpression(string propertyName)
+        private static Expression<Func<TData, object>> GetPropertyExpression(string propertyName)
         {
-            ParameterExpression param = Expression.Parameter(typeof(T), "p");
-            return Expression.Lambda<Func<T, object>>(
+            ParameterExpression param = Expression.Parameter(typeof(TData), "p");
+            return Expression.Lambda<Func<TData, object>>(
                 Expression.Convert(
                     Expression.Property(param, propertyName), typeof(object)
                 ), param);    

@@ -12,11 +12,11 @@ using MudBlazor;
 namespace Welrevel.Components.MudExtensions
 {
     /// <summary>
-    /// A property column for <see cref="MudDataGrid{T}"/> with quick formatting of cell values.
+    /// A property column for <see cref="MudDataGrid{TData}"/> with quick formatting of cell values.
     /// </summary>
-    public class MudQuickPropertyColumn<T, TProperty> :
-        PropertyColumn<T, TProperty>,
-        IMudQuickPropertyColumn<T>
+    public class MudQuickPropertyColumn<TData, TProperty> :
+        PropertyColumn<TData, TProperty>,
+        IMudQuickPropertyColumn<TData>
     {
 
         bool _parametersSeted = false;
@@ -48,7 +48,7 @@ namespace Welrevel.Components.MudExtensions
 
         protected override System.Type PropertyType => typeof(string);
 
-        protected override object? CellContent(T item)
+        protected override object? CellContent(TData item)
         {
             var val = PropertyFunc(item);
             if(val is null) return null;
@@ -126,7 +126,7 @@ namespace Welrevel.Components.MudExtensions
             if(_parametersSeted)return;
             _parametersSeted = true;
 
-            var fields = MudQuickPropertyReflector.GetFields(typeof(T));
+            var fields = MudQuickPropertyReflector.GetFields(typeof(TData));
 
             MudQuickPropertyInfo? prop = fields.FirstOrDefault(x => x.Name == PropertyName);
 

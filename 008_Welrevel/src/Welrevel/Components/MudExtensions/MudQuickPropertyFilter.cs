@@ -9,13 +9,13 @@ using Microsoft.AspNetCore.Components;
 using MudBlazor;
 
 namespace Welrevel.Components.MudExtensions;
-public class MudQuickPropertyFilter<T>: ComponentBase,IMudQuickProperty<T> where T:class
+public class MudQuickPropertyFilter<TData>: ComponentBase,IMudQuickProperty<TData> where TData:class
 {
     [CascadingParameter]
-    MudQuickGrid<T>? Grid {get;set;}
+    MudQuickGrid<TData>? Grid {get;set;}
 
     [Parameter]
-    public Expression<Func<T, object>>? Property{ get; set; }
+    public Expression<Func<TData, object>>? Property{ get; set; }
 
     [Parameter]
     public MudQuickPropertyType Type {get;set;}
@@ -53,7 +53,7 @@ public class MudQuickPropertyFilter<T>: ComponentBase,IMudQuickProperty<T> where
     public System.Type? RawType {get;private set;}
 
 
-    Expression<Func<T, object>> IMudQuickProperty<T>.Field => Property!;
+    Expression<Func<TData, object>> IMudQuickProperty<TData>.Field => Property!;
 
 
     protected override void OnAfterRender(bool firstRender)
@@ -79,13 +79,13 @@ public class MudQuickPropertyFilter<T>: ComponentBase,IMudQuickProperty<T> where
             } 
 
             // 从已注册的数据字段获取数据属性
-            if(Grid.GetColumn(Name) is MudBlazor.Column<T> col){
+            if(Grid.GetColumn(Name) is MudBlazor.Column<TData> col){
 
                 // 获取标题
                 if(Title is null){
                     Title = col.Title;
                 }
-                if(col is IMudQuickPropertyColumn<T> quick){
+                if(col is IMudQuickPropertyColumn<TData> quick){
                     if(Options is null) Options = quick.Options;
                     if(Type==0)            Type = quick.Type;     
                     
@@ -93,7 +93,7 @@ public class MudQuickPropertyFilter<T>: ComponentBase,IMudQuickProperty<T> where
             }
 
             // 从静态
-            var prop = MudQuickPropertyReflector.GetFields(typeof(T)).FirstOrDefault(x => x.Name == Name);
+            var prop = MudQuickPropertyReflector.GetFields(typeof(TData)).FirstOrDefault(x => x.Name == Name);
 
             if(prop is not null){
                 // 从静态日子
