@@ -98,7 +98,7 @@ namespace Norvilio.OmniMarket
         private static readonly Assembly[] Assemblies =
         [
             typeof(Components.AppLayout).Assembly,
-            //typeof(LinkedIn.Components.LinkedInLayout).Assembly,
+            typeof(LinkedIn.Components.LinkedInLayout).Assembly,
             //typeof(Aggregation.Components.AggregationLayout).Assembly,
             typeof(AI.Components.AILayout).Assembly,
             typeof(CodeTables.Components.CodeTableLayout).Assembly,

@@ -8,7 +8,7 @@ using Norvilio.Cloud.Client;
 using Norvilio.OmniMarket;
 using Norvilio.OmniMarket.AI;
 //using Norvilio.OmniMarket.Aggregation;
-//using Norvilio.OmniMarket.LinkedIn;
+using Norvilio.OmniMarket.LinkedIn;
 using Norvilio.OmniMarket.States;
 using Norvilio.OmniMarket.Windows;
 using Lantern;
@@ -101,7 +101,7 @@ namespace Norvilio.OmniMarket
             //ProxyServer
             app.Services.AddNorvilioProxyServer(UserDataPath);
             // LinkedIn
-            //app.Services.AddNorvilioLinkedIn(UserDataPath);
+            app.Services.AddNorvilioLinkedIn(UserDataPath);
             // Aggregation
             //app.Services.AddNorvilioAggregation(UserDataPath);
             // AI

@@ -1,6 +1,7 @@
 using Norvilio.OmniMarket.Components;
 using Norvilio.OmniMarket.LinkedIn.Components.Dialogs;
 using MudBlazor;
+using MudBlazor.Extensions;
 
 namespace Norvilio.OmniMarket.LinkedIn.Automation;
 

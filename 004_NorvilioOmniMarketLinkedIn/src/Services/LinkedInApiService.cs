@@ -10,7 +10,7 @@ using Norvilio.Automation;
 /// <summary>
 /// 以账号浏览器的会话（Cookie li_at 与 JSESSIONID）调用领英网页版的搜索接口，每页结果一批。
 /// </summary>
-public partial class LinkedInApiService : IDisposable
+internal partial class LinkedInApiService : IDisposable
 {
     private const int PageSize = 10;
     private readonly HttpClient _http;

@@ -6,7 +6,7 @@ namespace Norvilio.OmniMarket.Components;
 /// <summary>
 /// 账号状态的显示文字与颜色（Online 与 Normal 是同一个值，不能按枚举名取描述）。
 /// </summary>
-internal static class AutomaAccountDisplay
+public static class AutomaAccountDisplay
 {
     public static string ToText(this AutomaAccountStatus status) => status switch
     {

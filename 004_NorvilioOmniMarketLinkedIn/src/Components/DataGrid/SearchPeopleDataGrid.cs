@@ -23,14 +23,14 @@ public class SearchPeopleDataGrid : StateComponentBase
 {
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
     {
-        __builder.OpenComponent<AutomaTaskDataView<global::LinkedInDataPeople, LinkedInAccount, LinkedInDbContext>>(0);
+        __builder.OpenComponent<AutomaTaskDataView<global::Norvilio.OmniMarket.LinkedIn.LinkedInDataPeople, LinkedInAccount, LinkedInDbContext>>(0);
         __builder.AddComponentParameter(1, "DataType", (System.Object?)(global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((global::System.String)("SearchPeople"))));
         __builder.AddComponentParameter(2, "DataDisplayName", (System.Object?)("会员采集"));
         __builder.AddComponentParameter(3, "HeightOffset", (System.Object?)(global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((global::System.Int32)(180))));
         __builder.AddComponentParameter(4, "OnCreate", (System.Object?)(global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((global::Microsoft.AspNetCore.Components.EventCallback)(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create((object)(this), new global::System.Func<Task>(this.Create))))));
         __builder.AddAttribute(5, "Columns", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
             // The Name column is fixed at 200px and shows an avatar beside the name.
-            global::__Blazor.Norvilio.OmniMarket.LinkedIn.Components.DataGrid.SearchPeopleDataGrid.TypeInference.CreateMudQuickPropertyColumn_0<global::LinkedInDataPeople, global::System.String>(__builder2, 6, null, 7, (global::System.Linq.Expressions.Expression<global::System.Func<global::LinkedInDataPeople, global::System.String>>)(x => x.Name), 8, "名称", 9, "width:200px", 10, (context) =>
+            global::__Blazor.Norvilio.OmniMarket.LinkedIn.Components.DataGrid.SearchPeopleDataGrid.TypeInference.CreateMudQuickPropertyColumn_0<global::Norvilio.OmniMarket.LinkedIn.LinkedInDataPeople, global::System.String>(__builder2, 6, null, 7, (global::System.Linq.Expressions.Expression<global::System.Func<global::Norvilio.OmniMarket.LinkedIn.LinkedInDataPeople, global::System.String>>)(x => x.Name), 8, "名称", 9, "width:200px", 10, (context) =>
             {
                 return new RenderFragment((__builder3) =>
                 {
@@ -81,9 +81,9 @@ public class SearchPeopleDataGrid : StateComponentBase
             });
             __builder2.AddMarkupContent(32, "\r\n        ");
             // Urn is shown under the label ID.
-            global::__Blazor.Norvilio.OmniMarket.LinkedIn.Components.DataGrid.SearchPeopleDataGrid.TypeInference.CreateMudQuickPropertyColumn_1<global::LinkedInDataPeople, global::System.String>(__builder2, 33, null, 34, (global::System.Linq.Expressions.Expression<global::System.Func<global::LinkedInDataPeople, global::System.String>>)(x => x.Urn), 35, "ID");
+            global::__Blazor.Norvilio.OmniMarket.LinkedIn.Components.DataGrid.SearchPeopleDataGrid.TypeInference.CreateMudQuickPropertyColumn_1<global::Norvilio.OmniMarket.LinkedIn.LinkedInDataPeople, global::System.String>(__builder2, 33, null, 34, (global::System.Linq.Expressions.Expression<global::System.Func<global::Norvilio.OmniMarket.LinkedIn.LinkedInDataPeople, global::System.String>>)(x => x.Urn), 35, "ID");
             __builder2.AddMarkupContent(36, "\r\n        ");
-            global::__Blazor.Norvilio.OmniMarket.LinkedIn.Components.DataGrid.SearchPeopleDataGrid.TypeInference.CreateMudQuickPropertyColumn_2<global::LinkedInDataPeople, global::System.String>(__builder2, 37, null, 38, (global::System.Linq.Expressions.Expression<global::System.Func<global::LinkedInDataPeople, global::System.String>>)(x => x.Job), 39, "就职", 40, (context) =>
+            global::__Blazor.Norvilio.OmniMarket.LinkedIn.Components.DataGrid.SearchPeopleDataGrid.TypeInference.CreateMudQuickPropertyColumn_2<global::Norvilio.OmniMarket.LinkedIn.LinkedInDataPeople, global::System.String>(__builder2, 37, null, 38, (global::System.Linq.Expressions.Expression<global::System.Func<global::Norvilio.OmniMarket.LinkedIn.LinkedInDataPeople, global::System.String>>)(x => x.Job), 39, "就职", 40, (context) =>
             {
                 return new RenderFragment((__builder3) =>
                 {
@@ -97,11 +97,11 @@ public class SearchPeopleDataGrid : StateComponentBase
                 });
             });
             __builder2.AddMarkupContent(46, "\r\n        ");
-            global::__Blazor.Norvilio.OmniMarket.LinkedIn.Components.DataGrid.SearchPeopleDataGrid.TypeInference.CreateMudQuickPropertyColumn_3<global::LinkedInDataPeople, global::System.String>(__builder2, 47, null, 48, (global::System.Linq.Expressions.Expression<global::System.Func<global::LinkedInDataPeople, global::System.String>>)(x => x.Location), 49, "位置");
+            global::__Blazor.Norvilio.OmniMarket.LinkedIn.Components.DataGrid.SearchPeopleDataGrid.TypeInference.CreateMudQuickPropertyColumn_3<global::Norvilio.OmniMarket.LinkedIn.LinkedInDataPeople, global::System.String>(__builder2, 47, null, 48, (global::System.Linq.Expressions.Expression<global::System.Func<global::Norvilio.OmniMarket.LinkedIn.LinkedInDataPeople, global::System.String>>)(x => x.Location), 49, "位置");
             __builder2.AddMarkupContent(50, "\r\n\r\n        ");
             // The 300px maximum width together with the two-line clamp keeps long summaries from
             // widening the grid.
-            global::__Blazor.Norvilio.OmniMarket.LinkedIn.Components.DataGrid.SearchPeopleDataGrid.TypeInference.CreateMudQuickPropertyColumn_4<global::LinkedInDataPeople, global::System.String>(__builder2, 51, null, 52, (global::System.Linq.Expressions.Expression<global::System.Func<global::LinkedInDataPeople, global::System.String>>)(x => x.Summary), 53, "摘要", 54, "max-width:300px", 55, (context) =>
+            global::__Blazor.Norvilio.OmniMarket.LinkedIn.Components.DataGrid.SearchPeopleDataGrid.TypeInference.CreateMudQuickPropertyColumn_4<global::Norvilio.OmniMarket.LinkedIn.LinkedInDataPeople, global::System.String>(__builder2, 51, null, 52, (global::System.Linq.Expressions.Expression<global::System.Func<global::Norvilio.OmniMarket.LinkedIn.LinkedInDataPeople, global::System.String>>)(x => x.Summary), 53, "摘要", 54, "max-width:300px", 55, (context) =>
             {
                 return new RenderFragment((__builder3) =>
                 {
@@ -115,12 +115,12 @@ public class SearchPeopleDataGrid : StateComponentBase
                 });
             });
             __builder2.AddMarkupContent(61, "\r\n        ");
-            global::__Blazor.Norvilio.OmniMarket.LinkedIn.Components.DataGrid.SearchPeopleDataGrid.TypeInference.CreateMudQuickPropertyColumn_5<global::LinkedInDataPeople, global::System.Int64>(__builder2, 62, null, 63, (global::System.Linq.Expressions.Expression<global::System.Func<global::LinkedInDataPeople, global::System.Int64>>)(x => x.WhenCreated), 64, global::Welrevel.Components.MudExtensions.MudQuickPropertyType.Timestamp, 65, "采集时间");
+            global::__Blazor.Norvilio.OmniMarket.LinkedIn.Components.DataGrid.SearchPeopleDataGrid.TypeInference.CreateMudQuickPropertyColumn_5<global::Norvilio.OmniMarket.LinkedIn.LinkedInDataPeople, global::System.Int64>(__builder2, 62, null, 63, (global::System.Linq.Expressions.Expression<global::System.Func<global::Norvilio.OmniMarket.LinkedIn.LinkedInDataPeople, global::System.Int64>>)(x => x.WhenCreated), 64, global::Welrevel.Components.MudExtensions.MudQuickPropertyType.Timestamp, 65, "采集时间");
         }));
         __builder.AddAttribute(66, "Filters", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
             // The only filter here is on collection date, by whole days. The text fields are not
             // filterable in this grid, unlike the web-search grid.
-            global::__Blazor.Norvilio.OmniMarket.LinkedIn.Components.DataGrid.SearchPeopleDataGrid.TypeInference.CreateMudQuickPropertyFilter_6<global::LinkedInDataPeople>(__builder2, 67, null, 68, (global::System.Linq.Expressions.Expression<global::System.Func<global::LinkedInDataPeople, global::System.Object>>)(x => x.WhenCreated), 69, (global::System.Nullable<global::Welrevel.Components.MudExtensions.TimestampType>)(global::Welrevel.Components.MudExtensions.TimestampType.Date));
+            global::__Blazor.Norvilio.OmniMarket.LinkedIn.Components.DataGrid.SearchPeopleDataGrid.TypeInference.CreateMudQuickPropertyFilter_6<global::Norvilio.OmniMarket.LinkedIn.LinkedInDataPeople>(__builder2, 67, null, 68, (global::System.Linq.Expressions.Expression<global::System.Func<global::Norvilio.OmniMarket.LinkedIn.LinkedInDataPeople, global::System.Object>>)(x => x.WhenCreated), 69, (global::System.Nullable<global::Welrevel.Components.MudExtensions.TimestampType>)(global::Welrevel.Components.MudExtensions.TimestampType.Date));
         }));
         __builder.CloseComponent();
     }

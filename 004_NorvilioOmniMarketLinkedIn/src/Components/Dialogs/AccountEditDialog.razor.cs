@@ -3,7 +3,6 @@ using Norvilio.OmniMarket.Automation;
 using Norvilio.OmniMarket.Components;
 using Norvilio.OmniMarket.LinkedIn.Actions;
 using Norvilio.OmniMarket.LinkedIn.Automation;
-using Norvilio.OmniMarket.LinkedIn.Models;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

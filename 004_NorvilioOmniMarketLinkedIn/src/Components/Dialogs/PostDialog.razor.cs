@@ -11,14 +11,12 @@ using global::Microsoft.JSInterop;
 using global::MudBlazor;
 using global::MudBlazor.Utilities;
 using Microsoft.Extensions.DependencyInjection;
-using Norvilio.Abstractions;
 using Norvilio.Automation;
 using Norvilio.OmniMarket.Automation;
 using Norvilio.OmniMarket.Components;
 using Norvilio.OmniMarket.LinkedIn;
 using Norvilio.OmniMarket.LinkedIn.Actions;
 using Norvilio.OmniMarket.LinkedIn.Automation;
-using Norvilio.OmniMarket.LinkedIn.Models;
 
 namespace Norvilio.OmniMarket.LinkedIn.Components.Dialogs;
 

@@ -13,13 +13,11 @@ using global::MudBlazor;
 using global::MudBlazor.Utilities;
 using Microsoft.Extensions.DependencyInjection;
 using global::Norvilio.Cloud.Components;
-using Norvilio.Abstractions;
 using Norvilio.Automation;
 using Norvilio.OmniMarket.Actions;
 using Norvilio.OmniMarket.Automation;
 using Norvilio.OmniMarket.Components;
 using Norvilio.OmniMarket.LinkedIn.Automation;
-using Norvilio.OmniMarket.LinkedIn.Models;
 using Norvilio.OmniMarket.LinkedIn.Services;
 
 namespace Norvilio.OmniMarket.LinkedIn.Components.Dialogs;

@@ -393,7 +393,7 @@ public class SetAvatarDialog : StateComponentBase
         DispatchAction(new StartSetAvatarCommand([.. Selects])
         {
             AvatarFilePath = Random ? string.Empty : AvatarFilePath,
-            CoverFilePath = CoverUrl,
+            CoverFilePath = this.CoverFilePath,
             RandomAvatar = Random
         });
         // Closes only after dispatch. Every early return above leaves the dialog open with its
