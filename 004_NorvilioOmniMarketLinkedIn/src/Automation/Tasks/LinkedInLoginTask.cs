@@ -16,6 +16,8 @@ internal partial class LinkedInLoginTask(AutomaBrowser browser) : LinkedInAutoma
         if (await TryAutoLoginAsync()) return;
         await EnsureSelectorAndSimulateClickAsync(".alternate-signin__btn--google");
         await LoginGoogleAccountAsync(Account.UserName, Account.Password);
+        // 回到领英后确认已登录，并记下账号的登录状态
+        await EnsureLoggedInAsync();
     }
 
     private async Task<bool> TryAutoLoginAsync()
