@@ -6,7 +6,7 @@ using System.Text;
 
 namespace Sites;
 
-public static class Png
+internal static class Png
 {
     private static readonly uint[] Crc = [.. Enumerable.Range(0, 256).Select(n =>
     {
