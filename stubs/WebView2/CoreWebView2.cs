@@ -2,8 +2,8 @@
 // over the DevTools protocol. Fetch interception raises WebResourceRequested, an injected window.chrome.webview
 // (postMessage / addEventListener('message')) carries web messages through a Runtime binding, DevTools events of
 // the page's session reach GetDevToolsProtocolEventReceiver(name), a window the page opens raises
-// NewWindowRequested (and is closed again when handled), and events are raised on the SynchronizationContext
-// that created the WebView, as WebView2 raises them on its UI thread.
+// NewWindowRequested (and is closed again when handled), Reload reloads the page, and events are raised on the
+// SynchronizationContext that created the WebView, as WebView2 raises them on its UI thread.
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using PuppeteerSharp;
@@ -118,10 +118,17 @@ public class CoreWebView2
         }
     }
 
-    internal void SetWindowSize(int width, int height) => Chain(async () =>
+    public void Reload() => Post("Page.reload", new { });
+
+    internal void SetWindowSize(int width, int height) => SetWindowBounds(new { width, height });
+
+    // "normal", "minimized"
+    internal void SetWindowState(string windowState) => SetWindowBounds(new { windowState });
+
+    private void SetWindowBounds(object bounds) => Chain(async () =>
     {
         var window = await _session.SendAsync("Browser.getWindowForTarget").ConfigureAwait(false);
-        await _session.SendAsync("Browser.setWindowBounds", new { windowId = window!.Value.GetProperty("windowId").GetInt32(), bounds = new { width, height } }).ConfigureAwait(false);
+        await _session.SendAsync("Browser.setWindowBounds", new { windowId = window!.Value.GetProperty("windowId").GetInt32(), bounds }).ConfigureAwait(false);
     });
 
     // sent in the order given (web messages must keep their order), without waiting for the reply:

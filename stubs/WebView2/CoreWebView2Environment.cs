@@ -3,7 +3,8 @@
 // one environment is one Debian Chromium process (/usr/bin/chromium) driven through PuppeteerSharp.
 // Popups are not blocked (WebView2 raises NewWindowRequested for every window the page opens).
 // Headful (an app-mode window of its own) unless WEBVIEW2_HEADLESS=1; WEBVIEW2_ADDITIONAL_BROWSER_ARGUMENTS
-// is appended to the options' arguments (quote an argument holding spaces: --a="x y").
+// is appended to the options' arguments (quote an argument holding spaces: --a="x y"). A controller can't be
+// embedded in its parent window here: its Bounds size its own window and IsVisible minimizes or restores it.
 using System.Drawing;
 using System.Text.RegularExpressions;
 using PuppeteerSharp;
@@ -103,22 +104,37 @@ public class CoreWebView2Controller
 {
     private readonly CoreWebView2Environment _environment;
     private Rectangle _bounds;
+    private bool _isVisible = true;
 
     internal CoreWebView2Controller(CoreWebView2Environment environment, CoreWebView2 webView) => (_environment, CoreWebView2) = (environment, webView);
 
     public CoreWebView2 CoreWebView2 { get; }
 
-    // the stand-in's page lives in a Chromium window of its own: the bounds size that window
+    // the stand-in's page lives in a Chromium window of its own: the bounds size that window (its position is
+    // the window manager's); Chromium resizes no minimized window, so hidden bounds wait for IsVisible
     public Rectangle Bounds
     {
         get => _bounds;
         set
         {
             _bounds = value;
-            if (value.Width > 0 && value.Height > 0)
+            if (_isVisible && value.Width > 0 && value.Height > 0)
             {
                 CoreWebView2.SetWindowSize(value.Width, value.Height);
             }
+        }
+    }
+
+    // hidden: the window is minimized; shown: restored to the bounds
+    public bool IsVisible
+    {
+        get => _isVisible;
+        set
+        {
+            if (_isVisible == value) return;
+            _isVisible = value;
+            CoreWebView2.SetWindowState(value ? "normal" : "minimized");
+            Bounds = _bounds;
         }
     }
 
