@@ -1,9 +1,8 @@
 using Norvilio.OmniMarket.Aggregation.Components.Shared;
 using Norvilio.OmniMarket.Aggregation.Services;
-using Norvilio.OmniMarket.Aggregation.Services.Browser;
 using Norvilio.OmniMarket.Components;
-using Norvilio.OmniMarket.Layout;
 using Norvilio.OmniMarket.States;
+using Norvilio.Automation;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

@@ -1,8 +1,6 @@
 using Norvilio.OmniMarket.Aggregation.Actions;
 using Norvilio.OmniMarket.Aggregation.Components.Dialogs;
 using Norvilio.OmniMarket.Aggregation.Services;
-using Norvilio.OmniMarket.Controls;
-using Norvilio.OmniMarket.Display;
 using Norvilio.OmniMarket.States;
 using Norvilio.OmniMarket.Windows;
 using Lantern;
@@ -152,7 +150,7 @@ namespace Norvilio.OmniMarket.Aggregation.Components.Shared
             if (!string.IsNullOrWhiteSpace(SearchKeyword))
             {
                 string keyword = SearchKeyword.Trim();
-                accounts = accounts.Where(x => x.UserName?.Contains(keyword) == true || x.Alias?.Contains(keyword) == true || x.NickName?.Contains(keyword) == true);
+                accounts = accounts.Where(x => x.UserName?.Contains(keyword, StringComparison.OrdinalIgnoreCase) == true || x.Alias?.Contains(keyword, StringComparison.OrdinalIgnoreCase) == true || x.NickName?.Contains(keyword, StringComparison.OrdinalIgnoreCase) == true);
             }
             Items = accounts.OrderByDescending(x => x.WhenCreated).ToList();
         }
