@@ -99,7 +99,7 @@ namespace Norvilio.OmniMarket
         [
             typeof(Components.AppLayout).Assembly,
             //typeof(LinkedIn.Components.LinkedInLayout).Assembly,
-            //typeof(Aggregation.Components.AggregationLayout).Assembly,
+            typeof(Aggregation.Components.AggregationLayout).Assembly,
             typeof(AI.Components.AILayout).Assembly,
             typeof(CodeTables.Components.CodeTableLayout).Assembly,
         ];

@@ -7,7 +7,7 @@ using Norvilio.Cloud;
 using Norvilio.Cloud.Client;
 using Norvilio.OmniMarket;
 using Norvilio.OmniMarket.AI;
-//using Norvilio.OmniMarket.Aggregation;
+using Norvilio.OmniMarket.Aggregation;
 //using Norvilio.OmniMarket.LinkedIn;
 using Norvilio.OmniMarket.States;
 using Norvilio.OmniMarket.Windows;
@@ -103,7 +103,7 @@ namespace Norvilio.OmniMarket
             // LinkedIn
             //app.Services.AddNorvilioLinkedIn(UserDataPath);
             // Aggregation
-            //app.Services.AddNorvilioAggregation(UserDataPath);
+            app.Services.AddNorvilioAggregation(UserDataPath);
             // AI
             app.Services.AddNorvilioAI();
 
