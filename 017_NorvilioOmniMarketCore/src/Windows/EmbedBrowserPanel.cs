@@ -77,20 +77,25 @@ public class EmbedBrowserPanel(EmbedBlazorWindow window, IServiceProvider servic
     /// <summary>
     /// 按会话新的环境（如代理）重新打开已打开的浏览器。
     /// </summary>
-    public Task ResetupAsync(string id) => Dispatcher.UIThread.InvokeAsync(() => Close(id) ? OpenCoreAsync(id) : Task.CompletedTask);
+    public Task ResetupAsync(string id) => Dispatcher.UIThread.InvokeAsync(async () =>
+    {
+        if (!_browsers.ContainsKey(id)) return;
+        await Close(id);
+        await OpenCoreAsync(id);
+    });
 
     /// <summary>
-    /// 关闭会话的浏览器（会话删除时）。
+    /// 关闭会话的浏览器（会话删除时），打开中的在打开后关闭。
     /// </summary>
     public Task CloseAsync(string id) => Dispatcher.UIThread.InvokeAsync(() =>
     {
         if (SelectedItem == id) SelectedItem = null;
-        Close(id);
-    }).GetTask();
+        return Close(id);
+    });
 
     internal void CloseAll()
     {
-        foreach (var id in _browsers.Keys) Close(id);
+        foreach (var id in _browsers.Keys) _ = Close(id);
     }
 
     private async Task OpenCoreAsync(string id)
@@ -118,20 +123,14 @@ public class EmbedBrowserPanel(EmbedBlazorWindow window, IServiceProvider servic
             environment.CreateCoreWebView2ControllerOptions());
         controller.IsVisible = false;
         // 浏览器进程退出后会话离线，再次选中时重新打开
-        controller.CoreWebView2.ProcessFailed += (_, _) => Close(id);
+        controller.CoreWebView2.ProcessFailed += (_, _) => _ = Close(id);
         controller.CoreWebView2.Navigate(options.StartUrl);
         return controller;
     }
 
-    private bool Close(string id)
+    private async Task Close(string id)
     {
-        if (!_browsers.TryRemove(id, out var browser)) return false;
-        _ = CloseAsync(browser);
-        return true;
-    }
-
-    private static async Task CloseAsync(Task<CoreWebView2Controller> browser)
-    {
+        if (!_browsers.TryRemove(id, out var browser)) return;
         try
         {
             (await browser).Close();

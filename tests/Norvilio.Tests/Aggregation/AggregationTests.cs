@@ -170,7 +170,9 @@ public sealed class AggregationTests : IAsyncLifetime
         await ClickAsync(page, ".mud-list-item", "Alice");
 
         page.WaitForAssertion(() => Assert.Contains("始终保持在线", page.Markup));
-        await WaitUntilAsync(() => Browsers.SelectedItem == alice.Id && Directory.Exists(Path.Combine(_folder, "Aggregation", "Browsers", alice.Id)));
+        // Chromium made the session's own profile
+        await WaitUntilAsync(() => Directory.Exists(Path.Combine(_folder, "Aggregation", "Browsers", alice.Id, "Default")));
+        Assert.Equal(alice.Id, Browsers.SelectedItem);
         Assert.Equal(EmbedBrowserState.Online, Browsers.GetBrowserState(alice.Id));
     }
 
