@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using AngleSharp.Dom;
 using Avalonia.Threading;
 using Bunit;
@@ -6,6 +8,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.FileProviders;
 using MudBlazor;
+using Norvilio.Automation;
 using Norvilio.Cloud;
 using Norvilio.Cloud.Components.Actions;
 using Norvilio.Cloud.Components.Authorization;
@@ -15,6 +18,7 @@ using Norvilio.OmniMarket.Aggregation.Actions;
 using Norvilio.OmniMarket.Aggregation.Components;
 using Norvilio.OmniMarket.Aggregation.Components.Shared;
 using Norvilio.OmniMarket.Aggregation.Services;
+using Norvilio.OmniMarket.States;
 using Norvilio.OmniMarket.Windows;
 using Norvilio.Tests.Shell;
 using SourceGeneration.ActionDispatcher;
@@ -62,9 +66,9 @@ public sealed class AggregationTests : IAsyncLifetime
         };
     }
 
-    private async Task<AggregationAccount> AddAsync(string app, string alias, bool alwaysOn = false)
+    private async Task<AggregationAccount> AddAsync(string app, string alias, bool alwaysOn = false, int proxyId = 0)
     {
-        var account = new AggregationAccount { Independent = true, Alias = alias, AlwaysOn = alwaysOn };
+        var account = new AggregationAccount { Independent = true, Alias = alias, AlwaysOn = alwaysOn, ProxyId = proxyId };
         await _ctx.Services.GetRequiredService<IActionDispatcher>().Dispatch(new BrowserImportCommand(app, [account]));
         return account;
     }
@@ -162,18 +166,26 @@ public sealed class AggregationTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task Selecting_a_session_opens_its_browser_in_its_own_profile()
+    public async Task Selecting_a_session_opens_the_app_in_its_own_profile_through_its_proxy()
     {
-        var alice = await AddAsync("instagram", "Alice");
+        using var proxy = new TcpListener(IPAddress.Loopback, 0);
+        proxy.Start();
+        _ctx.Services.GetRequiredService<AppState>().Proxies.Add(new AutomaProxyInfo { Id = 7, Name = "代理", Address = $"http://{proxy.LocalEndpoint}" });
+        var alice = await AddAsync("instagram", "Alice", proxyId: 7);
         var page = _ctx.Render<Main>();
 
         await ClickAsync(page, ".mud-list-item", "Alice");
 
-        page.WaitForAssertion(() => Assert.Contains("始终保持在线", page.Markup));
-        // Chromium made the session's own profile
-        await WaitUntilAsync(() => Directory.Exists(Path.Combine(_folder, "Aggregation", "Browsers", alice.Id, "Default")));
+        string? request = null;
+        while (request?.StartsWith("CONNECT www.instagram.com:443 ") != true)
+        {
+            using var client = await proxy.AcceptTcpClientAsync().WaitAsync(TimeSpan.FromSeconds(30));
+            request = await new StreamReader(client.GetStream()).ReadLineAsync();
+        }
+        Assert.True(Directory.Exists(Path.Combine(_folder, "Aggregation", "Browsers", alice.Id, "Default")));
         Assert.Equal(alice.Id, Browsers.SelectedItem);
         Assert.Equal(EmbedBrowserState.Online, Browsers.GetBrowserState(alice.Id));
+        Assert.Contains("始终保持在线", page.Markup);
     }
 
     [Fact]
