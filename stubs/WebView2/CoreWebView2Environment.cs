@@ -1,6 +1,6 @@
 // Stand-in for Microsoft.Web.WebView2.Core's CoreWebView2Environment, CoreWebView2EnvironmentOptions,
 // CoreWebView2ControllerOptions and CoreWebView2Controller on machines without the WebView2 runtime:
-// one environment is one Debian Chromium process (/usr/bin/chromium) driven through PuppeteerSharp.
+// the environments of one user data folder share one Debian Chromium process (/usr/bin/chromium) driven through PuppeteerSharp.
 // Popups are not blocked (WebView2 raises NewWindowRequested for every window the page opens).
 // Headful (an app-mode window of its own) unless WEBVIEW2_HEADLESS=1; WEBVIEW2_ADDITIONAL_BROWSER_ARGUMENTS
 // is appended to the options' arguments (quote an argument holding spaces: --a="x y"). A controller can't be
@@ -28,10 +28,10 @@ public class CoreWebView2ControllerOptions
 public class CoreWebView2Environment
 {
     private static readonly string[] BaseArgs = ["--no-sandbox", "--disable-popup-blocking", "--disable-gpu", "--disable-background-networking", "--no-first-run", "--disable-component-update", "--disable-sync", "--app=data:text/html,"];
+    // environments of one user data folder share one browser process, as WebView2's do
+    private static readonly Dictionary<string, Shared> Browsers = [];
     private readonly string? _executableFolder;
     private readonly CoreWebView2EnvironmentOptions _options;
-    private IBrowser? _browser;
-    private int _controllers;
 
     private CoreWebView2Environment(string? executableFolder, string userDataFolder, CoreWebView2EnvironmentOptions options)
         => (_executableFolder, UserDataFolder, _options) = (executableFolder, userDataFolder, options);
@@ -50,49 +50,93 @@ public class CoreWebView2Environment
     public async Task<CoreWebView2Controller> CreateCoreWebView2ControllerAsync(IntPtr parentWindow, CoreWebView2ControllerOptions options)
     {
         var sync = SynchronizationContext.Current;
-        IPage page;
-        if (_browser == null)
+        Shared shared;
+        bool first;
+        lock (Browsers)
         {
-            var args = Split(_options.AdditionalBrowserArguments).Concat(Split(Environment.GetEnvironmentVariable("WEBVIEW2_ADDITIONAL_BROWSER_ARGUMENTS"))).ToList();
-            if (options.IsInPrivateModeEnabled) args.Add("--incognito");
-            var headless = Environment.GetEnvironmentVariable("WEBVIEW2_HEADLESS") is "1" or "true";
-            Directory.CreateDirectory(UserDataFolder);
-            _browser = await Puppeteer.LaunchAsync(new LaunchOptions
-            {
-                ExecutablePath = _executableFolder == null ? "/usr/bin/chromium" : Path.Combine(_executableFolder, "chromium"),
-                Headless = headless,
-                IgnoreDefaultArgs = true,
-                Args = [.. BaseArgs, .. headless ? ["--headless=new"] : Array.Empty<string>(), $"--user-data-dir=\"{UserDataFolder}\"", .. args],
-                DefaultViewport = null,
-            }).ConfigureAwait(false);
-            var process = _browser.Process;
-            AppDomain.CurrentDomain.ProcessExit += (_, _) => { try { process?.Kill(true); } catch { } };
-            page = (await _browser.PagesAsync().ConfigureAwait(false))[0];
+            first = !Browsers.TryGetValue(UserDataFolder, out shared!);
+            if (first) Browsers[UserDataFolder] = shared = new Shared(LaunchAsync());
+            shared.Controllers++;
         }
-        else
+        IPage page;
+        try
         {
-            page = await _browser.NewPageAsync().ConfigureAwait(false);
+            var browser = await shared.Browser.ConfigureAwait(false);
+            if (options.IsInPrivateModeEnabled)
+            {
+                // the InPrivate controllers of an environment share one off-the-record session, kept in no folder
+                Task<IBrowserContext> context;
+                lock (shared) context = shared.InPrivate ??= browser.CreateBrowserContextAsync();
+                page = await (await context.ConfigureAwait(false)).NewPageAsync().ConfigureAwait(false);
+                if (first) await (await browser.PagesAsync().ConfigureAwait(false))[0].CloseAsync().ConfigureAwait(false);
+            }
+            else
+            {
+                page = first ? (await browser.PagesAsync().ConfigureAwait(false))[0] : await browser.NewPageAsync().ConfigureAwait(false);
+            }
+        }
+        catch
+        {
+            Release(null);
+            throw;
         }
         var session = (CDPSession)await page.Target.CreateCDPSessionAsync().ConfigureAwait(false);
         var webView = new CoreWebView2(this, page, session, sync);
         await webView.InitializeAsync().ConfigureAwait(false);
-        _controllers++;
         return new CoreWebView2Controller(this, webView);
+    }
+
+    private async Task<IBrowser> LaunchAsync()
+    {
+        var args = Split(_options.AdditionalBrowserArguments).Concat(Split(Environment.GetEnvironmentVariable("WEBVIEW2_ADDITIONAL_BROWSER_ARGUMENTS"))).ToList();
+        var headless = Environment.GetEnvironmentVariable("WEBVIEW2_HEADLESS") is "1" or "true";
+        Directory.CreateDirectory(UserDataFolder);
+        var browser = await Puppeteer.LaunchAsync(new LaunchOptions
+        {
+            ExecutablePath = _executableFolder == null ? "/usr/bin/chromium" : Path.Combine(_executableFolder, "chromium"),
+            Headless = headless,
+            IgnoreDefaultArgs = true,
+            Args = [.. BaseArgs, .. headless ? ["--headless=new"] : Array.Empty<string>(), $"--user-data-dir=\"{UserDataFolder}\"", .. args],
+            DefaultViewport = null,
+        }).ConfigureAwait(false);
+        var process = browser.Process;
+        AppDomain.CurrentDomain.ProcessExit += (_, _) => { try { process?.Kill(true); } catch { } };
+        return browser;
     }
 
     public CoreWebView2WebResourceResponse CreateWebResourceResponse(Stream? Content, int StatusCode, string ReasonPhrase, string Headers)
         => new(Content, StatusCode, ReasonPhrase, Headers);
 
-    internal void Close(IPage page)
+    internal void Close(IPage page) => Release(page);
+
+    // the last page of the folder's browser closes the browser process
+    private void Release(IPage? page)
     {
-        if (--_controllers > 0)
+        Shared shared;
+        lock (Browsers)
         {
-            _ = page.CloseAsync();
-            return;
+            shared = Browsers[UserDataFolder];
+            if (--shared.Controllers > 0)
+            {
+                _ = page?.CloseAsync();
+                return;
+            }
+            Browsers.Remove(UserDataFolder);
         }
-        var process = _browser!.Process;
-        try { Task.Run(_browser.CloseAsync).Wait(TimeSpan.FromSeconds(5)); } catch (AggregateException) { }
+        if (!shared.Browser.IsCompletedSuccessfully) return;
+        var browser = shared.Browser.Result;
+        var process = browser.Process;
+        try { Task.Run(browser.CloseAsync).Wait(TimeSpan.FromSeconds(5)); } catch (AggregateException) { }
         try { if (process is { HasExited: false }) process.Kill(true); } catch (InvalidOperationException) { }
+    }
+
+    private sealed class Shared(Task<IBrowser> browser)
+    {
+        public Task<IBrowser> Browser { get; } = browser;
+
+        public Task<IBrowserContext>? InPrivate;
+
+        public int Controllers;
     }
 
     // an argument holding spaces stays quoted: Chromium's command line is built from the joined string
