@@ -7,8 +7,8 @@ using Norvilio.Cloud;
 using Norvilio.Cloud.Client;
 using Norvilio.OmniMarket;
 using Norvilio.OmniMarket.AI;
-//using Norvilio.OmniMarket.Aggregation;
-//using Norvilio.OmniMarket.LinkedIn;
+using Norvilio.OmniMarket.Aggregation;
+using Norvilio.OmniMarket.LinkedIn;
 using Norvilio.OmniMarket.States;
 using Norvilio.OmniMarket.Windows;
 using Lantern;
@@ -101,9 +101,9 @@ namespace Norvilio.OmniMarket
             //ProxyServer
             app.Services.AddNorvilioProxyServer(UserDataPath);
             // LinkedIn
-            //app.Services.AddNorvilioLinkedIn(UserDataPath);
+            app.Services.AddNorvilioLinkedIn(UserDataPath);
             // Aggregation
-            //app.Services.AddNorvilioAggregation(UserDataPath);
+            app.Services.AddNorvilioAggregation(UserDataPath);
             // AI
             app.Services.AddNorvilioAI();
 
