@@ -4,7 +4,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Norvilio.Automation;
 using Norvilio.Cloud;
 using Norvilio.Cloud.Client;
-using Norvilio.Cloud.Components.Authorization;
 using Norvilio.OmniMarket;
 using Norvilio.OmniMarket.LinkedIn;
 using Norvilio.OmniMarket.LinkedIn.Actions;
@@ -52,7 +51,9 @@ public sealed class LinkedInFixture : IAsyncLifetime
         if (_runs.Count > 0) return;
         // 随机头像等云服务需要已登录的用户
         var run = await StartAsync(app);
-        await run.GetRequiredService<AuthStateService>().SignUpAsync(new AuthSignUpRequest { UserName = "u" + Guid.NewGuid().ToString("N")[..8], Password = "pw-1", ReturnUrl = "http://localhost/#signed-in" });
+        var user = "u" + Guid.NewGuid().ToString("N")[..8];
+        await run.GetRequiredService<CloudClient>().SignUpAsync(new AuthSignUpRequest { UserName = user, Password = "pw-1" });
+        await run.GetRequiredService<CloudClient>().RequestTokenAsync(user, "pw-1", "password");
     }
 
     /// <summary>A run of the program over the fixture's folder with the module's services started.</summary>
