@@ -30,6 +30,7 @@ public class CoreWebView2Environment
     private static readonly string[] BaseArgs = ["--no-sandbox", "--disable-popup-blocking", "--disable-gpu", "--disable-background-networking", "--no-first-run", "--disable-component-update", "--disable-sync", "--app=data:text/html,"];
     // environments of one user data folder share one browser process, as WebView2's do
     private static readonly Dictionary<string, Shared> Browsers = [];
+    private static readonly Dictionary<string, Task> Closing = [];
     private readonly string? _executableFolder;
     private readonly CoreWebView2EnvironmentOptions _options;
 
@@ -88,6 +89,9 @@ public class CoreWebView2Environment
 
     private async Task<IBrowser> LaunchAsync()
     {
+        Task? closing;
+        lock (Browsers) Closing.Remove(UserDataFolder, out closing);
+        if (closing != null) await closing.ConfigureAwait(false);
         var args = Split(_options.AdditionalBrowserArguments).Concat(Split(Environment.GetEnvironmentVariable("WEBVIEW2_ADDITIONAL_BROWSER_ARGUMENTS"))).ToList();
         var headless = Environment.GetEnvironmentVariable("WEBVIEW2_HEADLESS") is "1" or "true";
         Directory.CreateDirectory(UserDataFolder);
@@ -109,25 +113,26 @@ public class CoreWebView2Environment
 
     internal void Close(IPage page) => Release(page);
 
-    // the last page of the folder's browser closes the browser process
+    // the last page of the folder's browser closes the browser process; a new one for the folder starts after it exited
     private void Release(IPage? page)
     {
-        Shared shared;
         lock (Browsers)
         {
-            shared = Browsers[UserDataFolder];
+            var shared = Browsers[UserDataFolder];
             if (--shared.Controllers > 0)
             {
                 _ = page?.CloseAsync();
                 return;
             }
             Browsers.Remove(UserDataFolder);
+            Closing[UserDataFolder] = shared.Browser.ContinueWith(t =>
+            {
+                if (!t.IsCompletedSuccessfully) return;
+                var process = t.Result.Process;
+                try { t.Result.CloseAsync().Wait(TimeSpan.FromSeconds(5)); } catch (AggregateException) { }
+                try { if (process is { HasExited: false }) process.Kill(true); } catch (InvalidOperationException) { }
+            }, TaskScheduler.Default);
         }
-        if (!shared.Browser.IsCompletedSuccessfully) return;
-        var browser = shared.Browser.Result;
-        var process = browser.Process;
-        try { Task.Run(browser.CloseAsync).Wait(TimeSpan.FromSeconds(5)); } catch (AggregateException) { }
-        try { if (process is { HasExited: false }) process.Kill(true); } catch (InvalidOperationException) { }
     }
 
     private sealed class Shared(Task<IBrowser> browser)

@@ -80,8 +80,19 @@ public class AutomaBrowser
         if (Simulator is { } simulator)
         {
             await SaveCookiesAsync(simulator);
-            simulator.Window.Close();
+            await CloseWindowAsync(simulator);
         }
+    }
+
+    /// <summary>
+    /// 关闭窗口并等它关闭，之后再打开的窗口不会拿到正在关闭的模拟器。
+    /// </summary>
+    private static async Task CloseWindowAsync(BrowserSimulator simulator)
+    {
+        var closed = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+        simulator.Window.Closed += (_, _) => closed.TrySetResult();
+        simulator.Window.Close();
+        await Task.WhenAny(closed.Task, Task.Delay(TimeSpan.FromSeconds(10)));
     }
 
     /// <summary>
@@ -171,7 +182,7 @@ public class AutomaBrowser
                 if (browser.Simulator == Simulator)
                 {
                     await browser.SaveCookiesAsync(Simulator);
-                    if (!browser._shown) Simulator.Window.Close();
+                    if (!browser._shown) await CloseWindowAsync(Simulator);
                 }
             }
             finally

@@ -63,13 +63,7 @@ public abstract class AutomaBrowserService<TAccount> : IAutomaBrowserHost where 
         foreach (var id in accountIds)
         {
             if (!_browsers.TryRemove(id, out var browser)) continue;
-            if (browser.Simulator is { } simulator)
-            {
-                var closed = new TaskCompletionSource();
-                simulator.Window.Closed += (_, _) => closed.TrySetResult();
-                simulator.Window.Close();
-                await closed.Task.WaitAsync(TimeSpan.FromSeconds(10)).ContinueWith(_ => { });
-            }
+            await browser.CloseAsync();
             try
             {
                 if (Directory.Exists(browser.UserDataFolder)) Directory.Delete(browser.UserDataFolder, true);
