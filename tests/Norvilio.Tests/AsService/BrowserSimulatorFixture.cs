@@ -62,6 +62,6 @@ public sealed class BrowserSimulatorFixture : IAsyncLifetime
         await Dispatcher.UIThread.InvokeAsync(Simulator.Window.Close);
         await Services.DisposeAsync();
         await _server.DisposeAsync();
-        Directory.Delete(Folder, true);
+        try { Directory.Delete(Folder, true); } catch (IOException) { } // Chromium may still be writing its profile
     }
 }
