@@ -10,6 +10,7 @@ namespace Norvilio.OmniMarket;
 public class AutomaBrowser
 {
     private static readonly JsonSerializerOptions Json = new(JsonSerializerDefaults.Web);
+    private static readonly JsonSerializerOptions ProtocolJson = new() { DefaultIgnoreCondition = System.Text.Json.Serialization.JsonIgnoreCondition.WhenWritingNull };
     private readonly IAutomaBrowserHost _host;
     private readonly SemaphoreSlim _taskLock = new(1, 1);
     private readonly SemaphoreSlim _openLock = new(1, 1);
@@ -154,7 +155,7 @@ public class AutomaBrowser
     {
         if (Cookies.Count == 0) return;
         var cookies = Cookies.Select(x => new { name = x.Name, value = x.Value, domain = x.Domain, path = x.Path, expires = x.Expires > 0 ? x.Expires : (double?)null, httpOnly = x.HttpOnly, secure = x.Secure });
-        await simulator.CallDevToolsProtocolMethodAsync("Network.setCookies", JsonSerializer.Serialize(new { cookies }, new JsonSerializerOptions { DefaultIgnoreCondition = System.Text.Json.Serialization.JsonIgnoreCondition.WhenWritingNull }));
+        await simulator.CallDevToolsProtocolMethodAsync("Network.setCookies", JsonSerializer.Serialize(new { cookies }, ProtocolJson));
     }
 
     private async Task SaveCookiesAsync(BrowserSimulator simulator)
