@@ -15,11 +15,13 @@ using Microsoft.Web.WebView2.Core;
 public class LanternBlazorWindow : BrowserWindow
 {
     private readonly LanternWebViewManager _webviewManager;
+    private readonly string? _localFileFolder;
 
     public LanternBlazorWindow(BrowserWindowOptions options, IServiceProvider services, Type compoentType, string selector)
         : base(options, services.GetRequiredService<ILogger<LanternBlazorWindow>>(), null)
     {
         _webviewManager = new LanternWebViewManager(this, services, compoentType, selector);
+        _localFileFolder = options.LocalFileFolder;
 
     }
 
@@ -64,7 +66,8 @@ public class LanternBlazorWindow : BrowserWindow
 
                 path = path.TrimEnd('/', '\\');
 
-                if (File.Exists(path))
+                // 只读取窗口选项 LocalFileFolder 目录内的文件
+                if (IsInLocalFileFolder(path) && File.Exists(path))
                 {
                     using var stream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     var ms = new MemoryStream();
@@ -112,6 +115,13 @@ public class LanternBlazorWindow : BrowserWindow
         };
         _webviewManager.Navigate("/");
         base.OnWebViewInitialized();
+    }
+
+    private bool IsInLocalFileFolder(string path)
+    {
+        if (string.IsNullOrEmpty(_localFileFolder)) return false;
+        var relative = Path.GetRelativePath(Path.GetFullPath(_localFileFolder), Path.GetFullPath(path));
+        return relative != ".." && !relative.StartsWith(".." + Path.DirectorySeparatorChar) && !Path.IsPathRooted(relative);
     }
 
     protected override async void OnClosed(EventArgs e)

@@ -28,6 +28,9 @@ public class BrowserWindowOptions
 
     public bool IsFileAccessEnabled { get; set; }
 
+    /// <summary>页面的 file:// 请求只读取此目录内的文件，为空时不读取本地文件（Lantern.Blazor 窗口）</summary>
+    public string? LocalFileFolder { get; set; }
+
     public bool IsGpuDisabled { get; set; }
 
     /// <summary>窗口不画导航栏</summary>

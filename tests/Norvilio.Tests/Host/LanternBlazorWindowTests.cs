@@ -19,14 +19,16 @@ public class LanternBlazorWindowTests(LanternHostFixture host)
         Assert.Equal("\"http://localhost/\"", await host.WaitForAsync("location.href"));
     }
 
-    [Fact]
-    public async Task File_url_with_an_absolute_path_is_served()
+    [Theory]
+    [InlineData(true, "1")]
+    [InlineData(false, "0")]
+    public async Task File_url_is_served_only_inside_the_local_file_folder(bool inside, string width)
     {
-        var png = Path.Combine(host.Root, "one.png");
+        var png = Path.Combine(inside ? host.Root : Directory.CreateTempSubdirectory().FullName, "one.png");
         File.WriteAllBytes(png, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR4nGP4//8/AwAI/AL+p5qgoAAAAABJRU5ErkJggg=="));
         await host.WaitForAsync("document.querySelector('h1')");
         await host.WaitForAsync($"(window.img = new Image()).src = 'file://{png}'");
 
-        Assert.Equal("1", await host.WaitForAsync("img.complete ? img.naturalWidth : null"));
+        Assert.Equal(width, await host.WaitForAsync("img.complete ? img.naturalWidth : null"));
     }
 }

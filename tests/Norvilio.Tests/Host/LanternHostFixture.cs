@@ -26,7 +26,8 @@ public sealed class LanternHostFixture : IDisposable
         builder.UseBlazorWebView().ConfigueWindow<Hello>("app", o =>
         {
             o.UserDataFolder = Path.Combine(Root, "profile");
-            o.IsWebSecurityDisabled = o.IsFileAccessEnabled = true;
+            o.IsWebSecurityDisabled = true;
+            o.LocalFileFolder = Root;
         });
         App = builder.Build(ShutdownMode.OnMainWindowClose);
         Exception? error = null;

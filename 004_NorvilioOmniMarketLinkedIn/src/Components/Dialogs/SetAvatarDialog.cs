@@ -278,6 +278,8 @@ public class SetAvatarDialog : StateComponentBase
         if (selectedFiles != null)
         {
             CoverFilePath = selectedFiles[0];
+            // A new pick clears the preview, so only a file that passes the checks is shown.
+            CoverUrl = null;
 
             var fi = new FileInfo(CoverFilePath);
             // The size check runs before decoding, so an oversized file is never loaded into
@@ -290,7 +292,7 @@ public class SetAvatarDialog : StateComponentBase
             }
 
             // Any exception, including an unknown or corrupt format, goes to the format warning.
-            // In every rejected case the path is cleared and CoverUrl stays as it was.
+            // In every rejected case the path and CoverUrl stay cleared.
             try
             {
                 // The decoded image is disposed at the end of the try block. Only its dimensions
@@ -319,7 +321,9 @@ public class SetAvatarDialog : StateComponentBase
                 return;
             }
 
-            CoverUrl = "file://" + CoverFilePath.Replace("\\", "/");
+            // The picked file may lie outside the folder the window serves file:// URLs from, so
+            // the preview is a data URL.
+            CoverUrl = "data:image;base64," + Convert.ToBase64String(File.ReadAllBytes(CoverFilePath));
         }
     }
 
@@ -338,6 +342,7 @@ public class SetAvatarDialog : StateComponentBase
         if (selectedFiles != null)
         {
             AvatarFilePath = selectedFiles[0];
+            AvatarUrl = null;
 
             var fi = new FileInfo(AvatarFilePath);
             // Checked before decoding, so an oversized file is never loaded.
@@ -350,7 +355,7 @@ public class SetAvatarDialog : StateComponentBase
 
             try
             {
-                var image = SixLabors.ImageSharp.Image.Load(AvatarFilePath);
+                using var image = SixLabors.ImageSharp.Image.Load(AvatarFilePath);
                 if (image.Width < 180)
                 {
                     AvatarFilePath = null;
@@ -373,7 +378,7 @@ public class SetAvatarDialog : StateComponentBase
             }
 
             // Set only after every check passes. This is the value the preview shows.
-            AvatarUrl = "file://" + AvatarFilePath.Replace("\\", "/");
+            AvatarUrl = "data:image;base64," + Convert.ToBase64String(File.ReadAllBytes(AvatarFilePath));
         }
     }
 
