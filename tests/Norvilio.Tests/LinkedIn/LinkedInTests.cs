@@ -86,9 +86,19 @@ public class LinkedInTests(LanternHostFixture host, LinkedInFixture fixture) : I
     public async Task Set_avatar_uploads_a_random_avatar_and_the_cover()
     {
         var account = await fixture.SignedInAccountAsync();
-        await fixture.RunAsync(new LinkedInSetAvatarTask(fixture.Browser(account)) { RandomAvatar = true, AvatarPath = "", CoverPath = Png(800, 200) });
+        await fixture.RunAsync(new LinkedInSetAvatarTask(fixture.Browser(account)) { RandomAvatar = true, AvatarPath = null!, CoverPath = Png(800, 200) });
 
         Assert.NotNull(fixture.Member(account).Photo);
+        Assert.NotNull(fixture.Member(account).Cover);
+    }
+
+    [Fact]
+    public async Task Set_avatar_with_an_empty_avatar_path_sets_only_the_cover()
+    {
+        var account = await fixture.SignedInAccountAsync();
+        await fixture.RunAsync(new LinkedInSetAvatarTask(fixture.Browser(account)) { RandomAvatar = false, AvatarPath = "", CoverPath = Png(800, 200) });
+
+        Assert.Null(fixture.Member(account).Photo);
         Assert.NotNull(fixture.Member(account).Cover);
     }
 

@@ -27,7 +27,7 @@ internal partial class LinkedInSetAvatarTask(AutomaBrowser browser) : LinkedInAu
 
     private async Task SetAvatarAsync()
     {
-        if (AvatarPath == null) return;
+        if (!RandomAvatar && string.IsNullOrWhiteSpace(AvatarPath)) return;
 
         string filename;
         if (RandomAvatar) filename = await CloudService.DownloadRandomAvatarAsync(default);

@@ -56,10 +56,10 @@ public class AccountEditDialog : StateComponentBase
                         // Immediate pushes every keystroke into Alias, so Submit reads the current
                         // text even if the field never lost focus.
                         item.AddComponentParameter(13, "Immediate", true);
-                        // MaxLength caps input at 10 characters, and Counter shows the same limit.
-                        // Keep the two equal.
-                        item.AddComponentParameter(14, "MaxLength", 10);
-                        item.AddComponentParameter(15, "Counter", (int?)10);
+                        // MaxLength caps input at 20 characters, the limit the create dialog sets,
+                        // and Counter shows the same limit. Keep the two equal.
+                        item.AddComponentParameter(14, "MaxLength", 20);
+                        item.AddComponentParameter(15, "Counter", (int?)20);
                         item.AddComponentParameter(16, "HelperText", "备注名有帮助快速查找账号");
                         item.AddComponentParameter(17, "Value", Alias);
                         item.AddComponentParameter(18, "ValueChanged", EventCallback.Factory.Create<string>(this, value => Alias = value));
