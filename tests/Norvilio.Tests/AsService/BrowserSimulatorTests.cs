@@ -93,6 +93,17 @@ public class BrowserSimulatorTests(BrowserSimulatorFixture fixture) : IClassFixt
     }
 
     [Fact]
+    public async Task SimulateFrameClick_clicks_the_element_in_the_iframe_document()
+    {
+        await Simulator.WaitForFrameSelectorAsync("iframe", "#inner", new WaitForSelectorOptions());
+        await Simulator.EvaluateAsync("frames[0].document.querySelector('#inner').addEventListener('click', e => e.target.textContent = 'clicked')");
+
+        await Simulator.SimulateFrameClickAsync("iframe", "#inner");
+
+        Assert.Equal("clicked", await Simulator.EvaluateAsync<string>("frames[0].document.querySelector('#inner').textContent"));
+    }
+
+    [Fact]
     public async Task Goto_throws_TimeoutException_when_the_page_does_not_load_in_time()
         => await Assert.ThrowsAsync<TimeoutException>(() => Simulator.GotoAsync(fixture.Url + "/slow", new LoadOptions { Timeout = TimeSpan.FromMilliseconds(500) }));
 

@@ -28,7 +28,9 @@ internal partial class LinkedInLoginTask(AutomaBrowser browser) : LinkedInAutoma
         }
         catch (OperationCanceledException) { throw; }
         catch (TimeoutException) { return false; }
-        await Simulator.SimulateClickAsync("#continue-as");
-        return true;
+        await Simulator.SimulateFrameClickAsync("#credential_picker_container iframe", "#continue-as", Cancellation);
+        // 选择账号后页面跳转，等到已登录的页面出现再确认并记下登录状态
+        await Simulator.WaitForSelectorAsync(MePhotoSelector, Cancellation);
+        return await IsLoggedInAsync();
     }
 }
