@@ -31,7 +31,7 @@ public class RedirectToLogin : ComponentBase
             }
             else
             {
-                NavigationManager.NavigateTo(Uri.EscapeDataString(NavigationManager.Uri), Force);
+                NavigationManager.NavigateTo(LoginUrl + "?returnUrl=" + Uri.EscapeDataString(NavigationManager.Uri), Force);
             }
         }
         else
