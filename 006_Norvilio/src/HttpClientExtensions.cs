@@ -109,7 +109,11 @@ public static class HttpClientExtensions
         return Policy
             .Handle<HttpRequestException>(e => e.HttpRequestError is HttpRequestError.SecureConnectionError)
             .WaitAndRetryAsync(retryCount, _ => delay.Value)
-            .ExecuteAsync(async ct => await httpClient.PostAsync(requestUri, content?.Invoke(), ct).ConfigureAwait(false), cancellationToken)
+            .ExecuteAsync(async ct =>
+            {
+                using var body = content?.Invoke();
+                return await httpClient.PostAsync(requestUri, body, ct).ConfigureAwait(false);
+            }, cancellationToken)
             .ConfigureAwait(false);
     }
 
@@ -161,7 +165,7 @@ public static class HttpClientExtensions
             .WaitAndRetryAsync(retryCount, _ => delay.Value)
             .ExecuteAsync(async ct =>
             {
-                using var content = new FormUrlEncodedContent(formData!);
+                using var content = formData is null ? null : new FormUrlEncodedContent(formData);
                 using var request = new HttpRequestMessage(HttpMethod.Post, requestUri) { Content = content };
                 return await httpClient.SendAsync(request, ct).ConfigureAwait(false);
             }, cancellationToken)
@@ -209,8 +213,22 @@ public static class HttpClientExtensions
         return Policy
             .Handle<HttpRequestException>(e => e.HttpRequestError is HttpRequestError.SecureConnectionError)
             .WaitAndRetryAsync(retryCount, _ => delay.Value)
-            .ExecuteAsync(ct => httpClient.SendAsync(request, ct), cancellationToken)
+            .ExecuteAsync(ct => httpClient.SendAsync(Copy(request), ct), cancellationToken)
             .ConfigureAwait(false);
+    }
+
+    // 同一个请求消息只能发送一次，每次尝试发送一个副本（内容相同）
+    private static HttpRequestMessage Copy(HttpRequestMessage request)
+    {
+        var copy = new HttpRequestMessage(request.Method, request.RequestUri)
+        {
+            Content = request.Content,
+            Version = request.Version,
+            VersionPolicy = request.VersionPolicy
+        };
+        foreach (var header in request.Headers) copy.Headers.TryAddWithoutValidation(header.Key, header.Value);
+        foreach (var option in request.Options) ((IDictionary<string, object?>)copy.Options)[option.Key] = option.Value;
+        return copy;
     }
 
     public static Task ChunkPutAsync(this HttpClient httpClient, string uploadUri, Stream stream,
@@ -231,7 +249,7 @@ public static class HttpClientExtensions
         CancellationToken cancellationToken = default)
         => httpClient.ChunkPutAsync(uploadUri, stream, contentType, 8388608, progress, cancellationToken);
 
-    public static Task ChunkPutAsync(
+    public static async Task ChunkPutAsync(
         this HttpClient httpClient, Uri uploadUri, Stream stream,
         string? contentType,
         int chunkSize,
@@ -250,19 +268,21 @@ public static class HttpClientExtensions
             chunkCount = (int)Math.Floor((double)totalSize / chunkSize);
         }
 
-        return httpClient.ChunkPutAsync(uploadUri, stream, contentType, totalSize, chunkSize, chunkCount, progress,
+        using var response = await httpClient.ChunkPutAsync(uploadUri, stream, contentType, totalSize, chunkSize, chunkCount, progress,
             cancellationToken);
     }
 
-    public static Task ChunkPutAsync(
+    public static async Task ChunkPutAsync(
         this HttpClient httpClient, string uploadUri, Stream stream, string? contentType,
         long totalSize,
         int chunkSize,
         int chunkCount,
         Action<FileUploadProgress>? progress = null,
         CancellationToken cancellationToken = default)
-        => httpClient.ChunkPutAsync(CreateUri(uploadUri), stream, contentType, totalSize, chunkSize, chunkCount,
+    {
+        using var response = await httpClient.ChunkPutAsync(CreateUri(uploadUri), stream, contentType, totalSize, chunkSize, chunkCount,
             progress, cancellationToken);
+    }
 
     public static async Task<HttpResponseMessage> ChunkPutAsync(
         this HttpClient httpClient, Uri uploadUri, Stream stream, string? contentType,
@@ -447,8 +467,9 @@ public static class HttpClientExtensions
                 new MediaTypeHeaderValue(contentType);
         }
 
-        content.Headers.ContentRange =
-            new ContentRangeHeaderValue(start, end, totalSize);
+        content.Headers.ContentRange = end < start
+            ? new ContentRangeHeaderValue(totalSize)
+            : new ContentRangeHeaderValue(start, end, totalSize);
 
         var result = await httpClient.RetryPutAsync(uploadUri, content, 3, cancellationToken: cancellationToken);
         if (result.IsSuccessStatusCode || result.StatusCode == HttpStatusCode.PermanentRedirect)
@@ -456,7 +477,7 @@ public static class HttpClientExtensions
             return result;
         }
 
-        result.EnsureSuccessStatusCode();
+        using (result) result.EnsureSuccessStatusCode();
         return result;
     }
 }

@@ -49,6 +49,18 @@ public class NorvilioTests
     }
 
     [Fact]
+    public async Task RetrySendAsync_SendsTheRequestAgainAfterASecureConnectionError()
+    {
+        var calls = 0;
+        using var client = Client(r => ++calls == 1 ? throw new HttpRequestException(HttpRequestError.SecureConnectionError) : Reply(200, r.Headers.GetValues("X-Try").Single()));
+        using var request = new HttpRequestMessage(HttpMethod.Get, "/send") { Headers = { { "X-Try", "1" } } };
+
+        using var response = await client.RetrySendAsync(request);
+
+        Assert.Equal((2, "1"), (calls, await response.Content.ReadAsStringAsync()));
+    }
+
+    [Fact]
     public async Task ReadFromApiResultAsync_MapsResponses()
     {
         using var api = Api();
