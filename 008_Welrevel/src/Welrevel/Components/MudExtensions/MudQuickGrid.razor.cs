@@ -141,8 +141,8 @@ namespace Welrevel.Components.MudExtensions
                 }
                 _cts = new CancellationTokenSource();
             }
-            await _semaphore.WaitAsync();
             var token = _cts?.Token ?? CancellationToken.None;
+            await _semaphore.WaitAsync();
             try
             {
                 if (FilterOptions.Count > 0)
@@ -237,7 +237,8 @@ namespace Welrevel.Components.MudExtensions
             }
             finally
             {
-                if (_cts is not null)
+                // 之后的加载已取消本次的令牌源并换成自己的，只释放本次创建的
+                if (_cts is not null && _cts.Token == token)
                 {
                     try
                     {
@@ -246,7 +247,8 @@ namespace Welrevel.Components.MudExtensions
                     }
                     catch { }
                 }
-                _semaphore.Release();
+                // 加载中组件已释放时信号量也已释放
+                try { _semaphore.Release(); } catch (ObjectDisposedException) { }
             }
         }
 

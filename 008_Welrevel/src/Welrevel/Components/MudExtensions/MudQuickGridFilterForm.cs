@@ -19,7 +19,7 @@ public class MudQuickGridFilterForm<T> : ComponentBase
 
     [Parameter]
     public string Class { get; set; }
-    protected override void OnInitialized()
+    protected override void OnParametersSet()
     {
         if(Filters == null)
         {
@@ -229,7 +229,7 @@ public class MudQuickGridFilterForm<T> : ComponentBase
         {
             return default(int?);
         }
-        return (int)Math.Ceiling(value.Value * 100);
+        return (int)Math.Round(value.Value * 100);
     }
     double? SetPercentage(int? value)
     {

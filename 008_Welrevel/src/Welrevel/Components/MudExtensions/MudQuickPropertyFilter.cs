@@ -9,7 +9,7 @@ using Microsoft.AspNetCore.Components;
 using MudBlazor;
 
 namespace Welrevel.Components.MudExtensions;
-public class MudQuickPropertyFilter<TData>: ComponentBase,IMudQuickProperty<TData> where TData:class
+public class MudQuickPropertyFilter<TData>: ComponentBase,IMudQuickProperty<TData>,IDisposable where TData:class
 {
     [CascadingParameter]
     MudQuickGrid<TData>? Grid {get;set;}
@@ -115,4 +115,6 @@ public class MudQuickPropertyFilter<TData>: ComponentBase,IMudQuickProperty<TDat
 
         Grid.FilterFields.Add(this);
     }
+
+    public void Dispose() => Grid?.FilterFields.Remove(this);
 }
