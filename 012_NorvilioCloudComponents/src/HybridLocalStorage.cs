@@ -3,7 +3,6 @@ using Norvilio.Cloud.Components.Authorization;
 using Lantern;
 using System.Collections.Concurrent;
 using System.Text.Json;
-using System.Text.RegularExpressions;
 
 namespace Norvilio.Cloud.Components;
 
@@ -39,9 +38,7 @@ class HybridLocalStorage(ILanternApp app) : ILocalStorage
                 _cache.TryAdd(key, null);
                 return default;
             }
-#pragma warning disable SYSLIB1045 // 转换为 “GeneratedRegexAttribute”。
-            json = Regex.Unescape(json).Trim('"');
-#pragma warning restore SYSLIB1045 // 转换为 “GeneratedRegexAttribute”。
+            json = JsonSerializer.Deserialize<string>(json);
             if (string.IsNullOrWhiteSpace(json))
             {
                 _cache.TryAdd(key, null);

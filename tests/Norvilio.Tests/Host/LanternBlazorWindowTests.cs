@@ -1,3 +1,8 @@
+using Avalonia.Threading;
+using Lantern;
+using Microsoft.Extensions.DependencyInjection;
+using Norvilio.Cloud.Components;
+
 namespace Norvilio.Tests.Host;
 
 [Collection(Shell.LanternCollection.Name)]
@@ -29,4 +34,20 @@ public class LanternBlazorWindowTests(LanternHostFixture host)
 
         Assert.Equal("1", await host.WaitForAsync("img.complete ? img.naturalWidth : null"));
     }
+
+    // a new run of the program's hybrid local storage over the main window's localStorage, read on the UI thread
+    private ILocalStorage Storage() => new ServiceCollection().AddSingleton<ILanternApp>(host.App).AddNorvilioHybridLocalStorage()
+        .BuildServiceProvider().GetRequiredService<ILocalStorage>();
+
+    private static Task<T?> GetAsync<T>(ILocalStorage storage, string key) => Dispatcher.UIThread.InvokeAsync(() => storage.GetAsync<T>(key).AsTask());
+
+    [Fact]
+    public async Task Hybrid_local_storage_reads_back_a_stored_string()
+    {
+        await host.WaitForAsync("document.querySelector('h1')");
+        await Storage().SetAsync("greeting", "你好");
+
+        Assert.Equal("你好", await GetAsync<string>(Storage(), "greeting"));
+    }
+
 }
