@@ -27,7 +27,7 @@ class HybridLocalStorage(ILanternApp app) : ILocalStorage
     {
         if (_cache.TryGetValue(key, out var cached))
         {
-            return (T?)cached;
+            return cached is null ? default : (T?)cached;
         }
 
         try

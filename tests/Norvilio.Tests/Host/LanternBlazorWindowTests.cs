@@ -50,4 +50,13 @@ public class LanternBlazorWindowTests(LanternHostFixture host)
         Assert.Equal("你好", await GetAsync<string>(Storage(), "greeting"));
     }
 
+    [Fact]
+    public async Task Hybrid_local_storage_reads_a_missing_bool_twice_as_false()
+    {
+        await host.WaitForAsync("document.querySelector('h1')");
+        var storage = Storage();
+
+        Assert.False(await GetAsync<bool>(storage, "missing"));
+        Assert.False(await GetAsync<bool>(storage, "missing"));
+    }
 }
