@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
@@ -421,8 +422,8 @@ descriptions:Array.from(document
                         var split = url.Split(',');
                         if (split.Length >= 2)
                         {
-                            if (!double.TryParse(split[0], out lat)) return false;
-                            if (!double.TryParse(split[1], out lon)) return false;
+                            if (!double.TryParse(split[0], NumberStyles.Float, CultureInfo.InvariantCulture, out lat)) return false;
+                            if (!double.TryParse(split[1], NumberStyles.Float, CultureInfo.InvariantCulture, out lon)) return false;
                             return true;
                         }
                     }
