@@ -139,7 +139,7 @@ namespace Norvilio.OmniMarket.Google.Automation
 
         private async Task<int> QueryLocationAsync(string location, string keyword, GeoCoordinate geolocation)
         {
-            var geoUrl = $"https://www.google.com/maps/search/{WebUtility.UrlEncode(keyword)}/@{geolocation.Latitude},{geolocation.Longitude},{geolocation.Deep}z/";
+            var geoUrl = string.Create(CultureInfo.InvariantCulture, $"https://www.google.com/maps/search/{WebUtility.UrlEncode(keyword)}/@{geolocation.Latitude},{geolocation.Longitude},{geolocation.Deep}z/");
 
             await _browser.GotoAsync(geoUrl, new LoadOptions
             {

@@ -1,3 +1,4 @@
+using System.Globalization;
 using Norvilio.OmniMarket.Google.Automation;
 using Norvilio.OmniMarket.LinkedIn;
 using Norvilio.OmniMarket.LinkedIn.Automation;
@@ -31,6 +32,21 @@ public class GoogleMapBrowserTaskTests(LanternHostFixture host, LinkedInFixture 
         Assert.Equal(expected.Select(x => x.Name).Order(), task.Shops.Select(x => x.Title).Order());
         var shop = task.Shops.Single(x => x.Title == near[0].Name);
         Assert.Equal((near[0].Kind, near[0].Phone, "Berlin", keyword), (shop.Kind, shop.Phone, shop.Location, shop.Keyword));
+    }
+
+    [Fact]
+    public async Task Collects_the_same_shops_under_a_culture_with_a_decimal_comma()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            await Collects_the_shops_near_the_place_that_match_the_keyword();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     private sealed class ShopSearch : GoogleMapBrowserTask<LinkedInAccount, LinkedInDbContext>
