@@ -16,6 +16,7 @@ using Norvilio.OmniMarket;
 using Norvilio.OmniMarket.Aggregation;
 using Norvilio.OmniMarket.Aggregation.Actions;
 using Norvilio.OmniMarket.Aggregation.Components;
+using Norvilio.OmniMarket.Aggregation.Components.Dialogs;
 using Norvilio.OmniMarket.Aggregation.Components.Shared;
 using Norvilio.OmniMarket.Aggregation.Services;
 using Norvilio.OmniMarket.States;
@@ -163,6 +164,20 @@ public sealed class AggregationTests : IAsyncLifetime
         await WaitUntilAsync(() => State.Accounts.Count == 1);
         Assert.Equal("Carol", Assert.Single(await StoredAsync()).Alias);
         list.WaitForAssertion(() => Assert.DoesNotContain("Alice", list.Markup));
+    }
+
+    [Fact]
+    public async Task Selector_adds_a_clicked_session_to_the_ones_passed_in_as_selected()
+    {
+        await AddAsync("tiktok", "Alice");
+        await AddAsync("whatsapp", "Bob");
+        var dialog = await _dialogs.InvokeAsync(() => _ctx.Services.GetRequiredService<IDialogService>().ShowAsync<BrowserSelectorDialog>("选择",
+            new DialogParameters<BrowserSelectorDialog> { { x => x.Accounts, State.Accounts }, { x => x.Value, [State.Accounts.Single(x => x.Alias == "Alice")] } }));
+
+        await ClickAsync(_dialogs, "tbody tr", "Bob");
+        await ClickAsync(_dialogs, "button", "确定");
+
+        Assert.Equal(["Alice", "Bob"], ((HashSet<AggregationAccount>)(await dialog.Result)!.Data!).Select(x => x.Alias).Order());
     }
 
     [Fact]

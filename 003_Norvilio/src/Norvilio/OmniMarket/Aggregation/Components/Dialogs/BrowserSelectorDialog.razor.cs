@@ -120,6 +120,7 @@ public class BrowserSelectorDialog : ComponentBase
         builder.AddComponentParameter(16, "SelectedItemsChanged", EventCallback.Factory.Create<HashSet<AggregationAccount>>(this, OnSelectedChanged));
         builder.AddComponentParameter(17, "SortMode", SortMode.None);
         builder.AddComponentParameter(18, "Columns", (RenderFragment)RenderColumns);
+        builder.AddComponentParameter(19, "SelectedItems", Value);
         builder.CloseComponent();
     }
 
