@@ -107,7 +107,7 @@ public class BrowserSelectorDialog : ComponentBase
 
         builder.OpenComponent<MudDataGrid<AggregationAccount>>(4);
         builder.AddComponentParameter(5, "Items", Accounts.OrderByDescending(x => x.WhenCreated));
-        builder.AddComponentParameter(6, "MultiSelection", true);
+        builder.AddComponentParameter(6, "MultiSelection", MulitSelect);
         builder.AddComponentParameter(7, "QuickFilter", _quickFilter);
         builder.AddComponentParameter(8, "Height", Height);
         builder.AddComponentParameter(9, "Virtualize", true);
