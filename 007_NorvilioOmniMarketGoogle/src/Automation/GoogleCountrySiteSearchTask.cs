@@ -35,7 +35,7 @@ where TDbContext : AutomaDbContext<TAccount>
 
     private Dictionary<string, SearchKey> GetKeywordsCore()
     {
-        if (Options.SearchKeywords == null || Options.SearchCountryIds == null)
+        if (Options.SearchKeywords == null)
         {
             return [];
         }
