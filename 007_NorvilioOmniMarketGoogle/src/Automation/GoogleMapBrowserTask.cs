@@ -82,6 +82,7 @@ namespace Norvilio.OmniMarket.Google.Automation
                     }
                     catch (Exception e)
                     {
+                        Logger.LogWarning(e, "查询区域时发生异常");
                     }
                 }
             }
