@@ -294,6 +294,7 @@ namespace Norvilio.OmniMarket.Google.Automation
                 }
                 catch (Exception e)
                 {
+                    Logger.LogWarning(e, "打开店铺页面时发生异常");
                     return;
                 }
 
