@@ -66,11 +66,15 @@ public sealed class Locker<TKey> : IDisposable
     /// <param name="key">要锁定的键</param>
     /// <param name="cancellationToken">取消令牌</param>
     /// <returns>可释放的锁对象</returns>
+    /// <exception cref="TimeoutException">锁定操作超时</exception>
     public IDisposable Lock(TKey key, CancellationToken cancellationToken = default)
     {
         EnsureNotDisposed();
         var semaphore = _lockers.GetOrAdd(key, _ => new SemaphoreSlim(1, 1));
-        semaphore.Wait(cancellationToken);
+        if (!semaphore.Wait(_defaultTimeout, cancellationToken))
+        {
+            throw new TimeoutException($"Lock key '{key}' timeout");
+        }
         return CreateDisposable(key, semaphore);
     }
 
