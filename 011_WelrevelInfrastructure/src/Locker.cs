@@ -50,7 +50,7 @@ public sealed class Locker<TKey> : IDisposable
     /// </summary>
     public void Dispose()
     {
-        EnsureNotDisposed();
+        if (_disposed) return;
         _disposed = true;
         foreach (var semaphore in _lockers.Values)
         {
