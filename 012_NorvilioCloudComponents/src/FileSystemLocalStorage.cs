@@ -11,9 +11,9 @@ class FileSystemLocalStorage(string directory) : ILocalStorage
 
     public ValueTask DeleteAsync(string key)
     {
-        _cache.TryRemove(key, out _);
         using (_lock.EnterScope())
         {
+            _cache.TryRemove(key, out _);
             string path = Path.Combine(_directory, key + ".settings");
             if (File.Exists(path))
             {
@@ -58,9 +58,9 @@ class FileSystemLocalStorage(string directory) : ILocalStorage
                     }
                 }
             }
+            _cache.TryAdd(key, value);
         }
 
-        _cache.TryAdd(key, value);
         return ValueTask.FromResult(value);
     }
 
