@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
@@ -81,6 +82,7 @@ namespace Norvilio.OmniMarket.Google.Automation
                     }
                     catch (Exception e)
                     {
+                        Logger.LogWarning(e, "查询区域时发生异常");
                     }
                 }
             }
@@ -138,7 +140,7 @@ namespace Norvilio.OmniMarket.Google.Automation
 
         private async Task<int> QueryLocationAsync(string location, string keyword, GeoCoordinate geolocation)
         {
-            var geoUrl = $"https://www.google.com/maps/search/{WebUtility.UrlEncode(keyword)}/@{geolocation.Latitude},{geolocation.Longitude},{geolocation.Deep}z/";
+            var geoUrl = string.Create(CultureInfo.InvariantCulture, $"https://www.google.com/maps/search/{WebUtility.UrlEncode(keyword)}/@{geolocation.Latitude},{geolocation.Longitude},{geolocation.Deep}z/");
 
             await _browser.GotoAsync(geoUrl, new LoadOptions
             {
@@ -292,6 +294,7 @@ namespace Norvilio.OmniMarket.Google.Automation
                 }
                 catch (Exception e)
                 {
+                    Logger.LogWarning(e, "打开店铺页面时发生异常");
                     return;
                 }
 
@@ -421,8 +424,8 @@ descriptions:Array.from(document
                         var split = url.Split(',');
                         if (split.Length >= 2)
                         {
-                            if (!double.TryParse(split[0], out lat)) return false;
-                            if (!double.TryParse(split[1], out lon)) return false;
+                            if (!double.TryParse(split[0], NumberStyles.Float, CultureInfo.InvariantCulture, out lat)) return false;
+                            if (!double.TryParse(split[1], NumberStyles.Float, CultureInfo.InvariantCulture, out lon)) return false;
                             return true;
                         }
                     }

@@ -107,7 +107,7 @@ public class BrowserSelectorDialog : ComponentBase
 
         builder.OpenComponent<MudDataGrid<AggregationAccount>>(4);
         builder.AddComponentParameter(5, "Items", Accounts.OrderByDescending(x => x.WhenCreated));
-        builder.AddComponentParameter(6, "MultiSelection", true);
+        builder.AddComponentParameter(6, "MultiSelection", MulitSelect);
         builder.AddComponentParameter(7, "QuickFilter", _quickFilter);
         builder.AddComponentParameter(8, "Height", Height);
         builder.AddComponentParameter(9, "Virtualize", true);
@@ -120,6 +120,7 @@ public class BrowserSelectorDialog : ComponentBase
         builder.AddComponentParameter(16, "SelectedItemsChanged", EventCallback.Factory.Create<HashSet<AggregationAccount>>(this, OnSelectedChanged));
         builder.AddComponentParameter(17, "SortMode", SortMode.None);
         builder.AddComponentParameter(18, "Columns", (RenderFragment)RenderColumns);
+        builder.AddComponentParameter(19, "SelectedItems", Value);
         builder.CloseComponent();
     }
 
