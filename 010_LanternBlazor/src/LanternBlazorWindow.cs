@@ -66,7 +66,7 @@ public class LanternBlazorWindow : BrowserWindow
 
                 path = path.TrimEnd('/', '\\');
 
-                // 只读取窗口选项 LocalFileFolder 目录内的文件
+                // Only files inside the window options' LocalFileFolder are served.
                 if (IsInLocalFileFolder(path) && File.Exists(path))
                 {
                     using var stream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
