@@ -66,7 +66,6 @@ namespace Welrevel.Components.MudExtensions
 
 
             if(Type == MudQuickPropertyType.Options && Options is not null && 
-                Options != null && 
                 Options.TryGetValue(val ?? "", out var opt)
             ){
                 return opt;
@@ -90,22 +89,20 @@ namespace Welrevel.Components.MudExtensions
                 }
             }else if(val is DateOnly d){
                 return d.ToString(Format ?? "yyyy-MM-dd");
-            }else if(val is long second){
+            }else if(val is long timestamp){
                 if(Type == MudQuickPropertyType.DateTime)
                 {
-                    if(second <= 0) return null;
+                    if(timestamp <= 0) return null;
 
                     // 转换为本地时间
                     DateTime local;
 
                     // 时间戳为毫秒
-                    if(second > 253402300799){
-                        var a = DateTimeOffset.FromUnixTimeMilliseconds(second);
-                        local = a.LocalDateTime;
+                    if(timestamp > 253402300799){
+                        local = DateTimeOffset.FromUnixTimeMilliseconds(timestamp).LocalDateTime;
                     }else{
                         // 时间戳为秒
-                        var a = DateTimeOffset.FromUnixTimeSeconds(second);
-                        local = a.LocalDateTime;
+                        local = DateTimeOffset.FromUnixTimeSeconds(timestamp).LocalDateTime;
                     }
 
                     return local.ToString(Format ?? "yyyy-MM-dd HH:mm:ss");
