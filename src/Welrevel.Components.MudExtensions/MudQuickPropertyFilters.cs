@@ -254,12 +254,12 @@ public class MudQuickPropertyFilters : IEnumerable<PropertyFilter>
                 );
                 items.Add(item);
             }
-            else if (filter is IPropertyValueFilter valueFilter2 && valueFilter2.Value != null)
+            else if (filter is IPropertyValueFilter objectValueFilter && objectValueFilter.Value != null)
             {
                 var item = Expression.Equal
                 (
                     Expression.Property(parameter, filter.Name),
-                    Expression.Constant(valueFilter2.Value, field.RawType ?? valueFilter2.Value.GetType())
+                    Expression.Constant(objectValueFilter.Value, field.RawType ?? objectValueFilter.Value.GetType())
                 );
                 items.Add(item);
             }
