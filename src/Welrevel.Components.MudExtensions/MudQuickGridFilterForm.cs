@@ -146,8 +146,8 @@ public class MudQuickGridFilterForm<T> : ComponentBase
     {
         builder.OpenComponent<MudStack>(0);
         builder.AddComponentParameter(1, "Row", true);
-        builder.AddComponentParameter(2, "AlignItems", (AlignItems?)AlignItems.Center);
-        builder.AddComponentParameter(3, "Wrap", (Wrap?)Wrap.Wrap);
+        builder.AddComponentParameter(2, "AlignItems", AlignItems.Center);
+        builder.AddComponentParameter(3, "Wrap", Wrap.Wrap);
         builder.AddAttribute(4, "ChildContent", content);
         builder.CloseComponent();
     }
@@ -220,7 +220,7 @@ public class MudQuickGridFilterForm<T> : ComponentBase
     static void AddDecimalParameters(RenderTreeBuilder builder, string format)
     {
         builder.AddComponentParameter(7, "Format", format);
-        builder.AddComponentParameter(8, "Step", (double?)0.01);
+        builder.AddComponentParameter(8, "Step", 0.01);
     }
 
     int? GetPercentage(double? value)
