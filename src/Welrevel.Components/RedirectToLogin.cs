@@ -15,11 +15,11 @@ public class RedirectToLogin : ComponentBase
 
     [Inject] private NavigationManager NavigationManager { get; set; }
 
-    [CascadingParameter] private Task<AuthenticationState> Task { get; set; }
+    [CascadingParameter] private Task<AuthenticationState> AuthenticationStateTask { get; set; }
 
     protected override async Task OnInitializedAsync()
     {
-        var authState = await Task;
+        var authState = await AuthenticationStateTask;
 
         if (authState.User.Identity?.IsAuthenticated == true)
         {
