@@ -34,8 +34,8 @@ public class ApiError : IApiError
     [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
     public string? ErrorDescription { get; set; }
 
-    public static readonly ApiError OperationCanceled = new(400, 2);
-    public static readonly ApiError Timeout = new(400, 3);
-    public static readonly ApiError SomethingWentWrong = new(500, "Something went wrong");
-    public static readonly ApiError InvalidRequest = new(1, "Invalid Request");
+    public static readonly ApiError OperationCanceled = new((int)ApiErrorCode.BadRequest, (int)ApiErrorSubCode.OperationCanceled);
+    public static readonly ApiError Timeout = new((int)ApiErrorCode.BadRequest, (int)ApiErrorSubCode.Timeout);
+    public static readonly ApiError SomethingWentWrong = new((int)ApiErrorCode.SomethingWentWrong, "Something went wrong");
+    public static readonly ApiError InvalidRequest = new((int)ApiErrorCode.InvalidRequest, "Invalid Request");
 }

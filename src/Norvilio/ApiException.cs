@@ -24,17 +24,17 @@ public class ApiException : Exception
 
     [DoesNotReturn]
     public static void ThrowSomethingWentWrong()
-        => throw new ApiException(500, "Something went wrong");
+        => throw new ApiException((int)ApiErrorCode.SomethingWentWrong, "Something went wrong");
 
     [DoesNotReturn]
     public static void ThrowSomethingWentWrong(string error, Exception? innerException = null)
-        => throw new ApiException(500, error, innerException);
+        => throw new ApiException((int)ApiErrorCode.SomethingWentWrong, error, innerException);
 
     [DoesNotReturn]
     public static void ThrowInvalidParameters(string parameterName)
-        => throw new ApiException(400, 1, parameterName);
+        => throw new ApiException((int)ApiErrorCode.BadRequest, (int)ApiErrorSubCode.InvalidParameters, parameterName);
 
     [DoesNotReturn]
     public static void ThrowInvalidRequest()
-        => throw new ApiException(1, "Invalid Request");
+        => throw new ApiException((int)ApiErrorCode.InvalidRequest, "Invalid Request");
 }
