@@ -60,7 +60,7 @@ public static class Policy
 				}
 				catch (Exception ex)
 				{
-					if (i >= _retryCount || !(ex is TException ex2) || (_predicate != null && !_predicate(ex2)))
+					if (i >= _retryCount || !(ex is TException exception) || (_predicate != null && !_predicate(exception)))
 					{
 						throw;
 					}
@@ -89,7 +89,7 @@ public static class Policy
 				}
 				catch (Exception ex)
 				{
-					if (i >= _retryCount || !(ex is TException ex2) || (_predicate != null && !_predicate(ex2)))
+					if (i >= _retryCount || !(ex is TException exception) || (_predicate != null && !_predicate(exception)))
 					{
 						throw;
 					}
@@ -119,7 +119,7 @@ public static class Policy
 				}
 				catch (Exception ex)
 				{
-					if (i >= _retryCount || !(ex is TException ex2) || (_predicate != null && !_predicate(ex2)))
+					if (i >= _retryCount || !(ex is TException exception) || (_predicate != null && !_predicate(exception)))
 					{
 						throw;
 					}
@@ -147,7 +147,7 @@ public static class Policy
 				}
 				catch (Exception ex)
 				{
-					if (i >= _retryCount || !(ex is TException ex2) || (_predicate != null && !_predicate(ex2)))
+					if (i >= _retryCount || !(ex is TException exception) || (_predicate != null && !_predicate(exception)))
 					{
 						throw;
 					}
