@@ -65,7 +65,7 @@ class HybridLocalStorage(ILanternApp app) : ILocalStorage
             }
             else
             {
-                await Dispatcher.UIThread.InvokeAsync(() => _app.MainWindow.WebView.ExecuteScriptAsync($"localStorage.setItem({JsonSerializer.Serialize(key)},{JsonSerializer.Serialize(json)})")); ;
+                await Dispatcher.UIThread.InvokeAsync(() => _app.MainWindow.WebView.ExecuteScriptAsync($"localStorage.setItem({JsonSerializer.Serialize(key)},{JsonSerializer.Serialize(json)})"));
             }
             _cache.AddOrUpdate(key, value, (k, v) => value);
         }

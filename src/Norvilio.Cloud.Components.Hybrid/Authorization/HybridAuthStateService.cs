@@ -57,7 +57,7 @@ public class HybridAuthStateService : AuthStateService
         _authState.Subscription = appContext.Subscription;
         _authState.AcceptChanges();
 
-        _authenticationStateProvider.SetAuthenticationState(Task.FromResult(new AuthenticationState(new ClaimsPrincipal(new ClaimsIdentity(claims, "Bearer", null, "role"))))); ;
+        _authenticationStateProvider.SetAuthenticationState(Task.FromResult(new AuthenticationState(new ClaimsPrincipal(new ClaimsIdentity(claims, "Bearer", null, "role")))));
     }
 
     public override Task SendCodeAsync(string username, VerificationCodeType codeType)
