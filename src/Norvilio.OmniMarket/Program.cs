@@ -85,7 +85,7 @@ namespace Norvilio.OmniMarket
             app.Services.AddLogging((builder) =>
             {
                 // EventLog 只在 Windows 上可用，其他系统上会让所有 ILogger 抛出异常
-                if (OperatingSystem.IsWindows()) builder.AddEventLog().AddFilter((x) => (int)x >= (int)LogLevel.Error);
+                if (OperatingSystem.IsWindows()) builder.AddEventLog().AddFilter((x) => x >= LogLevel.Error);
             });
 
             //NorvilioCloud
