@@ -96,24 +96,24 @@ namespace Norvilio.OmniMarket.Google.Automation
             }
         }
 
-        private async Task EnsureConsentPassedAsync(BrowserSimulator _browser)
+        private async Task EnsureConsentPassedAsync(BrowserSimulator browser)
         {
             // 确保通过同意页面
-            var url = await _browser.UrlAsync();
+            var url = await browser.UrlAsync();
             if (url.StartsWith("https://consent.google.com/"))
             {
-                await _browser.ClickAsync("form button[jsname=b3VHJd]");
-                await _browser.WaitForSourceAsync("https://www.google.com/maps/**", TimeSpan.FromSeconds(15), Cancellation);
+                await browser.ClickAsync("form button[jsname=b3VHJd]");
+                await browser.WaitForSourceAsync("https://www.google.com/maps/**", TimeSpan.FromSeconds(15), Cancellation);
             }
         }
 
-        private async Task<Coordinate> GetCoordinateAsync(BrowserSimulator _browser)
+        private async Task<Coordinate> GetCoordinateAsync(BrowserSimulator browser)
         {
             for (int i = 0; i < 6; i++)
             {
                 if (Cancellation.IsCancellationRequested) break;
 
-                var url = await _browser.UrlAsync();
+                var url = await browser.UrlAsync();
                 var urlDecode = WebUtility.UrlDecode(url);
                 if (TryGetLatLonFromUrl(urlDecode, out var lat, out var lon))
                 {
@@ -199,7 +199,7 @@ namespace Norvilio.OmniMarket.Google.Automation
         /// <param name="keyword">商铺</param>
         private async Task<int> QueryShopListAsync(string location, string keyword)
         {
-            int _fromIndex = 0;
+            int fromIndex = 0;
             int index = 0;
             string[] urls = null;
             while (!Cancellation.IsCancellationRequested)
@@ -210,10 +210,10 @@ namespace Norvilio.OmniMarket.Google.Automation
                     return 0;
                 }
 
-                if (urls.Length > _fromIndex)
+                if (urls.Length > fromIndex)
                 {
                     index = 0;
-                    foreach (var url in urls.Skip(_fromIndex).ToList())
+                    foreach (var url in urls.Skip(fromIndex).ToList())
                     {
                         if (Cancellation.IsCancellationRequested) break;
                         if (_queries.Contains(url)) continue;
@@ -222,7 +222,7 @@ namespace Norvilio.OmniMarket.Google.Automation
                         if (IntervalSeconds > 0)
                             await Task.Delay(IntervalSeconds * 1000, Cancellation);
                     }
-                    _fromIndex = urls.Length;
+                    fromIndex = urls.Length;
                 }
                 else
                 {
@@ -256,7 +256,7 @@ namespace Norvilio.OmniMarket.Google.Automation
         /// <param name="href">门店信息URL地址</param>
         private async Task QueryShopInfoAsync(string location, string keyword, string href)
         {
-            var _browser = await Pool.RentAsync(impl =>
+            var browser = await Pool.RentAsync(impl =>
             {
                 impl.Width = 400;
                 impl.Height = 600;
@@ -265,19 +265,19 @@ namespace Norvilio.OmniMarket.Google.Automation
             if (_options.Debug)
             {
                 // 显示浏览器窗口，用于调试
-                _browser.Window.Show();
+                browser.Window.Show();
             }
 
             //不加载谷歌的内部API反爬过于严格
-            await _browser.RouteAbortAsync("https://www.google.com/maps/preview/**");
-            await _browser.RouteAbortAsync("https://www.google.com/maps/gen_204/**");
-            await _browser.RouteAbortAsync("https://www.google.com/maps/vt/**");
+            await browser.RouteAbortAsync("https://www.google.com/maps/preview/**");
+            await browser.RouteAbortAsync("https://www.google.com/maps/gen_204/**");
+            await browser.RouteAbortAsync("https://www.google.com/maps/vt/**");
 
             try
             {
                 try
                 {
-                    await _browser.GotoAsync(href, new LoadOptions
+                    await browser.GotoAsync(href, new LoadOptions
                     {
                         WaitUntil = WaitUntilState.DOMContentLoaded,
                         CancellationToken = Cancellation,
@@ -303,7 +303,7 @@ namespace Norvilio.OmniMarket.Google.Automation
                 GoogleMapShopSearchItem item = null;
                 try
                 {
-                    item = await GoogleMapShopInfoQueryAsync(_browser);
+                    item = await GoogleMapShopInfoQueryAsync(browser);
                 }
                 catch (Exception e)
                 {
@@ -330,7 +330,7 @@ namespace Norvilio.OmniMarket.Google.Automation
             }
             finally
             {
-                _browser.Window.Close();
+                browser.Window.Close();
             }
         }
 
