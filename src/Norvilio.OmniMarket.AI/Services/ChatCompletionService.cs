@@ -47,7 +47,7 @@ internal class ChatCompletionService : IDisposable
     {
         if (_cts != null) throw new Exception("请等待上一次请求完成");
 
-        if (_state.GetCurrentTokens() > 1024 * 16) throw new Exception("当前会话上下文长度过长，请开启一个新的会话");
+        if (_state.GetCurrentTokens() > AITokenLimit.ConversationTokenLimit) throw new Exception("当前会话上下文长度过长，请开启一个新的会话");
 
         var message = new AIChatMessagePair()
         {
@@ -117,7 +117,7 @@ internal class ChatCompletionService : IDisposable
         if (_cts != null)
             throw new Exception("请等待上一次请求完成");
 
-        if (_state.GetCurrentTokens() > 1024 * 16)
+        if (_state.GetCurrentTokens() > AITokenLimit.ConversationTokenLimit)
             throw new Exception("当前会话上下文长度过长，请开启一个新的会话");
 
         var message = new AIChatMessagePair()
@@ -187,7 +187,7 @@ internal class ChatCompletionService : IDisposable
     {
         if (_cts != null) throw new Exception("请等待上一次请求完成");
 
-        if (_state.GetCurrentTokens() > 1024 * 16) throw new Exception("当前会话上下文长度过长，请开启一个新的会话");
+        if (_state.GetCurrentTokens() > AITokenLimit.ConversationTokenLimit) throw new Exception("当前会话上下文长度过长，请开启一个新的会话");
 
         var msg = new AIChatMessagePair()
         {
