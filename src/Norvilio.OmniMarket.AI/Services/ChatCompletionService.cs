@@ -135,7 +135,7 @@ internal class ChatCompletionService : IDisposable
         _cts = new CancellationTokenSource();
         try
         {
-            await foreach (var update in _client.CreationStreaming(text, (int)_state.CreationMaxWords, _cts.Token))
+            await foreach (var update in _client.CreationStreaming(text, _state.CreationMaxWords, _cts.Token))
             {
                 if (update.Content != null)
                 {
