@@ -6,7 +6,7 @@ public partial class GeoName
 {
     static GeoName()
     {
-        // 国家与地区取自 001 的 Region.All（同一份 GeoNames 数据）
+        // 国家与地区取自 CodeTables 的 Region.All（同一份 GeoNames 数据）
         CountryNames = [.. Region.All.Select(x => new GeoCountryName
         {
             Id = x.Id,

@@ -1,4 +1,4 @@
-// Stand-in for the Geolocation package: the members 007 GoogleMapBrowserTask.cs uses.
+// Stand-in for the Geolocation package: the members that Norvilio.OmniMarket.Google's GoogleMapBrowserTask.cs uses.
 namespace Geolocation;
 
 /// <summary>A point in degrees; <c>default</c> is (0, 0).</summary>
