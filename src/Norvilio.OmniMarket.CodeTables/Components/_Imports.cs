@@ -1,4 +1,4 @@
-// Global using directives (the decompiled .cs components need them; the _Imports class is generated from _Imports.razor)
+// Global using directives
 
 global using System.Collections.Generic;
 global using System.Linq;
