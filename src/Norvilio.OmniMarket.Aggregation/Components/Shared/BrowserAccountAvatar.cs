@@ -22,7 +22,7 @@ namespace Norvilio.OmniMarket.Aggregation.Components.Shared
         protected override void BuildRenderTree(RenderTreeBuilder __builder)
         {
             __builder.OpenComponent<MudTooltip>(0);
-            __builder.AddComponentParameter(1, "Placement", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Placement>((Placement)1));
+            __builder.AddComponentParameter(1, "Placement", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Placement>(Placement.Right));
             __builder.AddAttribute(2, "TooltipContent", (RenderFragment)((RenderTreeBuilder __builder2) => {
                 __builder2.OpenComponent<MudText>(3);
                 __builder2.AddComponentParameter(4, "Typo", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body2));
