@@ -201,9 +201,9 @@ public class BrowserSelectorDialog : ComponentBase
         builder.AddComponentParameter(12, "Title", "代理");
         builder.AddComponentParameter(13, "CellTemplate", (RenderFragment<CellContext<AggregationAccount>>)(context => b =>
         {
-            AutomaAccount e = context.Item.Independent ? null : Factory.FindAccount(context.Item.App, context.Item.BrowserId);
-            int proxy = e?.ProxyId ?? context.Item.ProxyId;
-            RenderText(b, State.Proxies.FirstOrDefault(x => x.Id == proxy)?.Name);
+            AutomaAccount linked = context.Item.Independent ? null : Factory.FindAccount(context.Item.App, context.Item.BrowserId);
+            int proxyId = linked?.ProxyId ?? context.Item.ProxyId;
+            RenderText(b, State.Proxies.FirstOrDefault(x => x.Id == proxyId)?.Name);
         }));
         builder.CloseComponent();
 

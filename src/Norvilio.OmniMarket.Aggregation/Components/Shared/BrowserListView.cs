@@ -109,12 +109,12 @@ namespace Norvilio.OmniMarket.Aggregation.Components.Shared
 
             try
             {
-                var dr = await (await DialogService.ShowAsync<BrowserSelectorDialog>("批量删除", new DialogParameters<BrowserSelectorDialog>
+                var result = await (await DialogService.ShowAsync<BrowserSelectorDialog>("批量删除", new DialogParameters<BrowserSelectorDialog>
                 {
                     { x => x.Accounts, State.Accounts }
                 }, new DialogOptions { MaxWidth = MaxWidth.Medium })).Result;
 
-                if (dr != null && dr.Canceled == false && dr.Data.As<HashSet<AggregationAccount>>() is { } accounts)
+                if (result != null && result.Canceled == false && result.Data.As<HashSet<AggregationAccount>>() is { } accounts)
                     DispatchAction(new BrowserRemoveCommand(accounts.Select(x => x.Id).ToList()));
             }
             finally
