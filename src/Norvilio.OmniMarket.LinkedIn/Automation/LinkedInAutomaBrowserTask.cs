@@ -51,13 +51,13 @@ internal abstract class LinkedInAutomaBrowserTask : AutomaBrowserTask<LinkedInAc
         await Simulator.EnsureUrlAsync(["https://www.linkedin.com", "https://www.linkedin.com/feed"], Cancellation);
         // MePhotoSelector 登录
         // a[data-tracking-control-name=guest_homepage-basic_nav-header-signin] 未登录
-        var r = await Simulator.WaitForSelectorAsync([MePhotoSelector, LoginButtonSelector], Cancellation);
+        var index = await Simulator.WaitForSelectorAsync([MePhotoSelector, LoginButtonSelector], Cancellation);
 
         // The cookie banner is dismissed after the wait, whichever selector matched.
         await TryAllowCookieAsync();
         // Index 0 is MePhotoSelector, so only zero means logged in; any other result counts as
         // logged out.
-        if (r == 0)
+        if (index == 0)
         {
             // 确保标记为在线状态
             if (this.Account.Status != AutomaAccountStatus.Online)

@@ -14,16 +14,16 @@ internal class LinkedInDialogService : AutomaDialogService<LinkedInAccount>
 
     public override async Task<HashSet<string>?> ShowImReceiverImportDialogAsync()
     {
-        var d = await this.DialogService.ShowAsync<UserNameDialog>("导入用户或公司");
-        var t = await d.Result;
+        var dialog = await this.DialogService.ShowAsync<UserNameDialog>("导入用户或公司");
+        var result = await dialog.Result;
         // A cancel or a missing result returns null, so callers must tell that apart from an empty
         // set.
-        if (t == null || t.Canceled)
+        if (result == null || result.Canceled)
         {
             return null;
         }
 
-        return t.Data?.As<HashSet<string>>();
+        return result.Data?.As<HashSet<string>>();
     }
 
     public override void ShowAccountDetialDailog(LinkedInAccount account)

@@ -28,11 +28,11 @@ internal partial class LinkedInCollectPeopleTask : LinkedInAutomaTask
             Cancellation.ThrowIfCancellationRequested();
             var options = ParseOptions(url);
             var data = api.SearchPeopleAsync(options, Cancellation);
-            await foreach (var d in data)
+            await foreach (var items in data)
             {
                 var tsnow = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-                foreach (var item in d) item.WhenCreated = tsnow;
-                await SaveAndPushDataAsync(d);
+                foreach (var item in items) item.WhenCreated = tsnow;
+                await SaveAndPushDataAsync(items);
                 if (IntervalSeconds > 0) await Task.Delay(IntervalSeconds * 1000, Cancellation);
             }
         }

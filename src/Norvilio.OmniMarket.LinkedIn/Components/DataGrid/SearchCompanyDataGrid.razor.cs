@@ -31,14 +31,14 @@ public partial class SearchCompanyDataGrid : StateComponentBase
         var result = await (await DialogService.ShowAsync<SearchCompanyDialog>("公司采集", new DialogOptions { MaxWidth = MaxWidth.Medium })).Result;
         // A cancelled or missing result starts no collection task.
         if (result == null || result.Canceled) return;
-        var x = result.Data.As<CollectParameters>();
+        var parameters = result.Data.As<CollectParameters>();
         // Nothing starts unless the dialog returned collect parameters.
-        if (x == null) return;
+        if (parameters == null) return;
         TaskManager.Execute(new LinkedInCollectCompanyTask
         {
-            AccountId = x.AccountId,
-            Urls = x.SearchUrls,
-            IntervalSeconds = x.IntervalSeconds
+            AccountId = parameters.AccountId,
+            Urls = parameters.SearchUrls,
+            IntervalSeconds = parameters.IntervalSeconds
         });
     }
 
