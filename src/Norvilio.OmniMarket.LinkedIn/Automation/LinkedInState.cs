@@ -46,7 +46,6 @@ internal partial class LinkedInState : AutomaState<LinkedInAccount>
     [OverrideAcceptChangesMethod]
     protected override void __AcceptChanges()
     {
-        var __cascadingChanged = this.__cascadingChanged;
         base.__AcceptChanges();
     }
 }
