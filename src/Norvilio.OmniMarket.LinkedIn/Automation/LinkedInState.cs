@@ -37,12 +37,12 @@ internal partial class LinkedInState : AutomaState<LinkedInAccount>
     /// </summary>
     public override bool IsTrial => !this.Auth.Subscription.HasModulePermission("linkedin");
     public override long BrowserQuota => this.Auth.Subscription.GetModuleBrowserQuota("linkedin");
-    public override string AppName => "linkedin";
+    public override string AppName => Constants.AppName;
     /// <summary>
     /// Fixed module identifiers. AppName matches the "linkedin" key used for the permission and
     /// quota checks above.
     /// </summary>
-    public override long AppId => 128;
+    public override long AppId => Constants.AppId;
     [OverrideAcceptChangesMethod]
     protected override void __AcceptChanges()
     {
