@@ -1,4 +1,4 @@
-// The razor compiler's type-inference helpers that the decompiled SearchPeopleDataGrid and SearchGooglePeopleDataGrid
+// The razor compiler's type-inference helpers that SearchPeopleDataGrid and SearchGooglePeopleDataGrid
 // call: each opens the generic MudQuickPropertyColumn / MudQuickPropertyFilter and adds the parameters passed.
 using System.Linq.Expressions;
 using Microsoft.AspNetCore.Components;
