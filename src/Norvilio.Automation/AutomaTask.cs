@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -89,14 +90,14 @@ public abstract class AutomaTask
 
 public enum AutomaTaskStatus
 {
-    [System.ComponentModel.Description("等待中")]
+    [Description("等待中")]
     Waiting,
-    [System.ComponentModel.Description("运行中")]
+    [Description("运行中")]
     Running,
-    [System.ComponentModel.Description("已完成")]
+    [Description("已完成")]
     Completed,
-    [System.ComponentModel.Description("失败")]
+    [Description("失败")]
     Faulted,
-    [System.ComponentModel.Description("已取消")]
+    [Description("已取消")]
     Canceled,
 }
