@@ -1,4 +1,5 @@
 using System.Text.Json;
+using System.Text.Json.Serialization;
 using Lantern.AsService;
 using Norvilio.Automation;
 
@@ -10,7 +11,7 @@ namespace Norvilio.OmniMarket;
 public class AutomaBrowser
 {
     private static readonly JsonSerializerOptions Json = new(JsonSerializerDefaults.Web);
-    private static readonly JsonSerializerOptions ProtocolJson = new() { DefaultIgnoreCondition = System.Text.Json.Serialization.JsonIgnoreCondition.WhenWritingNull };
+    private static readonly JsonSerializerOptions ProtocolJson = new() { DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull };
     private readonly IAutomaBrowserHost _host;
     private readonly SemaphoreSlim _taskLock = new(1, 1);
     private readonly SemaphoreSlim _openLock = new(1, 1);

@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
+using Norvilio.Automation;
 using SourceGeneration.ChangeTracking;
 using SourceGeneration.ExcelUtilities;
 using SourceGeneration.Reflection;
@@ -119,7 +120,7 @@ public class AutomaTaskInfo
 
     public string? AccountId { get; set; }
 
-    public Norvilio.Automation.AutomaTaskStatus Status { get; set; }
+    public AutomaTaskStatus Status { get; set; }
 
     public string? Error { get; set; }
 

@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Diagnostics.CodeAnalysis;
 using Lantern.AsService;
 using Microsoft.EntityFrameworkCore;
 using Norvilio.Automation;
@@ -40,7 +41,7 @@ public abstract class AutomaBrowserService<TAccount> : IAutomaBrowserHost where 
     public AutomaBrowser FindBrowser(string accountId)
         => _browsers.TryGetValue(accountId, out var browser) ? browser : throw new KeyNotFoundException($"账号 {accountId} 的浏览器不存在");
 
-    public bool TryFindBrowser(string accountId, [System.Diagnostics.CodeAnalysis.NotNullWhen(true)] out AutomaBrowser? browser)
+    public bool TryFindBrowser(string accountId, [NotNullWhen(true)] out AutomaBrowser? browser)
         => _browsers.TryGetValue(accountId, out browser);
 
     public void AddBrowser(IEnumerable<TAccount> accounts)

@@ -1,3 +1,4 @@
+using System.Text.Json;
 using Lantern.AsService;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
@@ -52,7 +53,7 @@ public abstract class AutomaBrowserTask<TAccount, TDbContext>(AutomaBrowser brow
     protected async Task SaveAvatarAsync(string url)
     {
         var data = await Simulator.EvaluateAsync<string?>($$"""
-            fetch({{System.Text.Json.JsonSerializer.Serialize(url)}}, { credentials: 'include' })
+            fetch({{JsonSerializer.Serialize(url)}}, { credentials: 'include' })
                 .then(r => r.ok ? r.blob() : null)
                 .then(b => b && new Promise(resolve => { const reader = new FileReader(); reader.onload = () => resolve(reader.result); reader.readAsDataURL(b); }))
             """);
@@ -73,7 +74,7 @@ public abstract class AutomaBrowserTask<TAccount, TDbContext>(AutomaBrowser brow
         {
             var result = await Simulator.CallDevToolsProtocolMethodAsync("Page.captureScreenshot",
                 $$"""{"format":"png","captureBeyondViewport":{{(fullPage ? "true" : "false")}}}""");
-            using var json = System.Text.Json.JsonDocument.Parse(result);
+            using var json = JsonDocument.Parse(result);
             Directory.CreateDirectory(Path.GetDirectoryName(path)!);
             await File.WriteAllBytesAsync(path, Convert.FromBase64String(json.RootElement.GetProperty("data").GetString()!));
         });
