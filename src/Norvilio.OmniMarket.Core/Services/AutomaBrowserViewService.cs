@@ -23,7 +23,7 @@ public class AutomaBrowserViewService<TAccount>(AutomaBrowserService<TAccount> b
         {
             return;
         }
-        await taskManager.CancelAsync(x => x is IAutomaBrowserTask t && ids.Contains(t.Browser.Id));
+        await taskManager.CancelAsync(x => x is IAutomaBrowserTask browserTask && ids.Contains(browserTask.Browser.Id));
         await browserService.RemoveBrowserAsync(ids);
         await db.Accounts.Where(x => ids.Contains(x.Id)).ExecuteDeleteAsync();
         await db.ImSenders.Where(x => ids.Contains(x.Id)).ExecuteDeleteAsync();
